@@ -1,0 +1,256 @@
+namespace ValteRo {
+    using System;
+    using System.Drawing;
+    using System.Threading;
+    using System.Windows.Forms;
+    using System.Reflection;
+    using Bunifu.UI.WinForms.BunifuButton;
+
+    public partial class Form1 : Form {
+        /// <summary>
+        /// Writes the high warning setpoint from HighWarPro_txt and reads it back. Every failure
+        /// path except an empty textBox1 increments errorcount.
+        /// </summary>
+        private void S_High_Warning_Process_Temp() {
+            if (serialPort1.IsOpen) {
+                string text = "";
+                byte[] array = new byte[8];
+                ushort[] array2 = new ushort[10];
+                ushort[] array3 = new ushort[10];
+                int num = 0;
+
+                if (string.IsNullOrEmpty(textBox1.Text) && textBox1.Enabled) {
+                    MessageBox.Show(Msg01);
+                } else {
+                    // When OW_flag is 0, a one-character deviceID is padded to two, so "5" becomes
+                    // "05".
+                    if (OW_flag == 0u && deviceID.Length == 1) {
+                        deviceID = "0" + deviceID;
+                    }
+
+                    if (string.IsNullOrEmpty(HighWarPro_txt.Text) && HighWarPro_txt.Enabled) {
+                        errorcount++;
+                        MessageBox.Show(Msg05);
+                    } else {
+                        // Text box reads go through Invoke so they run on the UI thread.
+                        HighWarPro_txt.Invoke((Action)delegate {
+                            checkval = Convert.ToInt64(HighWarPro_txt.Text);
+                        });
+
+                        // These bounds keep the value inside Int16 so Convert.ToInt16 below cannot
+                        // overflow. -32768 itself is rejected.
+                        if (checkval < 32768L && checkval > -32768L) {
+                            HighWarPro_txt.Invoke((Action)delegate {
+                                setpoint = Convert.ToInt16(HighWarPro_txt.Text);
+                            });
+
+                            // Int16 hex output is its 16-bit two's complement, so negative values
+                            // already have four digits (-2 gives "FFFE"). Positive values are
+                            // zero-padded: 300 gives "12C", then "012C", sent as " 01 2C".
+                            string text2 = setpoint.ToString("X");
+                            if (text2.Length == 3) {
+                                text2 = "0" + text2;
+                            } else if (text2.Length == 2) {
+                                text2 = "00" + text2;
+                            } else if (text2.Length == 1) {
+                                text2 = "000" + text2;
+                            }
+
+                            string str = text2.Substring(0, 2);
+                            string str2 = text2.Substring(2);
+                            str2 = " " + str2;
+                            text = " " + str + str2;
+                            // Function 06 writes a single register at address 00 07.
+                            array = Build_MODBUS_Frame(" 06", " 00 07", text);
+
+                            try {
+                                BeginInvoke((MethodInvoker)delegate {
+                                    timer1.Enabled = false;
+                                });
+
+                                // Both buffers are cleared first so stale bytes are not read as
+                                // this reply.
+                                serialPort1.DiscardOutBuffer();
+                                serialPort1.DiscardInBuffer();
+                                // Each ReadByte waits up to 3 s. A TimeoutException lands in the
+                                // catch and counts as an error.
+                                serialPort1.ReadTimeout = 3000;
+                                serialPort1.Write(array, 0, 8);
+
+                                if (OW_flag == 1u) {
+                                    // Received bytes are dropped up to and including the first one
+                                    // equal to the sent frame's last byte. The next eight bytes
+                                    // are then taken as the reply. If that byte never comes, the
+                                    // read timeout ends the loop with an exception.
+                                    while ((ushort)serialPort1.ReadByte() != array[7]) {
+                                    }
+                                }
+
+                                for (num = 0; num < 8; num++) {
+                                    array2[num] = (ushort)serialPort1.ReadByte();
+                                }
+
+                                serialPort1.DiscardOutBuffer();
+                                serialPort1.DiscardInBuffer();
+                                Thread.Sleep(100);
+
+                                // Function 03 reads one register at the same address to verify the
+                                // write.
+                                array = Build_MODBUS_Frame(" 03", " 00 07", " 00 01");
+                                serialPort1.Write(array, 0, 8);
+
+                                if (OW_flag == 1u) {
+                                    while ((ushort)serialPort1.ReadByte() != array[7]) {
+                                    }
+                                }
+
+                                for (num = 0; num < 7; num++) {
+                                    array3[num] = (ushort)serialPort1.ReadByte();
+                                }
+
+                                // The write reply echoes the request, so bytes 4 and 5 hold the
+                                // value written. The read reply is id, function and byte count,
+                                // then the value at bytes 3 and 4. A mismatch counts as one
+                                // failure, with no retry.
+                                if (array2[4] != array3[3] || array2[5] != array3[4]) {
+                                    errorcount++;
+                                }
+                            } catch {
+                                // Any failure in the exchange closes the port and resets the four
+                                // status labels to "?" on white.
+                                errorcount++;
+                                serialPort1.Close();
+
+                                DeviceInfo_conn.BackColor = Color.White;
+                                Soft_info.BackColor = Color.White;
+                                updted_DeviceInfo.BackColor = Color.White;
+                                updted_SoftInfo.BackColor = Color.White;
+
+                                DeviceInfo_conn.Text = "?";
+                                Soft_info.Text = "?";
+                                updted_DeviceInfo.Text = "?";
+                                updted_SoftInfo.Text = "?";
+
+                                MessageBox.Show(Msg03);
+                            }
+                        } else {
+                            errorcount++;
+                            MessageBox.Show(MsgW04);
+                        }
+                    }
+                }
+            } else {
+                errorcount++;
+            }
+        }
+
+        /// <summary>
+        /// Same sequence as the high setpoint, at address 00 08 using LowWarPro_txt. Here a
+        /// communication failure only increments errorcount and leaves the port open.
+        /// </summary>
+        private void S_Low_Warning_Process_Temp() {
+            if (serialPort1.IsOpen) {
+                string text = "";
+                byte[] array = new byte[8];
+                ushort[] array2 = new ushort[10];
+                ushort[] array3 = new ushort[10];
+                int num = 0;
+
+                if (string.IsNullOrEmpty(textBox1.Text) && textBox1.Enabled) {
+                    MessageBox.Show(Msg01);
+                } else {
+                    if (OW_flag == 0u && deviceID.Length == 1) {
+                        deviceID = "0" + deviceID;
+                    }
+
+                    if (string.IsNullOrEmpty(LowWarPro_txt.Text) && LowWarPro_txt.Enabled) {
+                        errorcount++;
+                        MessageBox.Show(Msg05);
+                    } else {
+                        LowWarPro_txt.Invoke((Action)delegate {
+                            checkval = Convert.ToInt64(LowWarPro_txt.Text);
+                        });
+
+                        if (checkval < 32768L && checkval > -32768L) {
+                            LowWarPro_txt.Invoke((Action)delegate {
+                                setpoint = Convert.ToInt16(LowWarPro_txt.Text);
+                            });
+
+                            string text2 = setpoint.ToString("X");
+                            if (text2.Length == 3) {
+                                text2 = "0" + text2;
+                            } else if (text2.Length == 2) {
+                                text2 = "00" + text2;
+                            } else if (text2.Length == 1) {
+                                text2 = "000" + text2;
+                            }
+
+                            string str = text2.Substring(0, 2);
+                            string str2 = text2.Substring(2);
+                            str2 = " " + str2;
+                            text = " " + str + str2;
+                            array = Build_MODBUS_Frame(" 06", " 00 08", text);
+
+                            try {
+                                BeginInvoke((MethodInvoker)delegate {
+                                    timer1.Enabled = false;
+                                });
+
+                                serialPort1.DiscardOutBuffer();
+                                serialPort1.DiscardInBuffer();
+                                serialPort1.ReadTimeout = 3000;
+                                serialPort1.Write(array, 0, 8);
+
+                                if (OW_flag == 1u) {
+                                    while ((ushort)serialPort1.ReadByte() != array[7]) {
+                                    }
+                                }
+
+                                for (num = 0; num < 8; num++) {
+                                    array2[num] = (ushort)serialPort1.ReadByte();
+                                }
+
+                                serialPort1.DiscardOutBuffer();
+                                serialPort1.DiscardInBuffer();
+                                Thread.Sleep(100);
+
+                                array = Build_MODBUS_Frame(" 03", " 00 08", " 00 01");
+                                serialPort1.Write(array, 0, 8);
+
+                                if (OW_flag == 1u) {
+                                    while ((ushort)serialPort1.ReadByte() != array[7]) {
+                                    }
+                                }
+
+                                for (num = 0; num < 7; num++) {
+                                    array3[num] = (ushort)serialPort1.ReadByte();
+                                }
+
+                                // Same byte positions as the high setpoint check: echoed value at
+                                // 4 and 5, read value at 3 and 4.
+                                if (array2[4] != array3[3] || array2[5] != array3[4]) {
+                                    errorcount++;
+                                }
+                            } catch {
+                                errorcount++;
+                            }
+                        } else {
+                            errorcount++;
+                            MessageBox.Show(MsgW04);
+                        }
+                    }
+                }
+            } else {
+                errorcount++;
+            }
+        }
+
+        protected override void Dispose(bool disposing) {
+            if (disposing && components != null) {
+                components.Dispose();
+            }
+
+            base.Dispose(disposing);
+        }
+    }
+}
