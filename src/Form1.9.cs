@@ -470,6 +470,7 @@ namespace ValteRo
             // are ignored while connecting.
             if (!backgroundWorker2.IsBusy)
             {
+                timer1.Enabled = false;
                 backgroundWorker2.RunWorkerAsync();
 
             }

@@ -67,7 +67,7 @@ namespace ValteRo.Tests
     }
 
     /// <summary>
-    /// Form1 run as Program runs it, on a thread of its own. Handlers are raised through the
+    /// Form1 shown as Program shows it. Handlers are raised through the
     /// controls' events; message boxes are closed and file dialogs answered as a user would.
     /// </summary>
     public sealed class App : IDisposable
@@ -78,23 +78,42 @@ namespace ValteRo.Tests
 
         public Form1 Form;
 
-        private readonly Thread thread;
+        private static App current;
 
-        private readonly System.Threading.Timer watcher;
+        private static readonly Control ui = StartUi();
+
+        private static readonly System.Threading.Timer watcher = new System.Threading.Timer(Watch, null, 100, 100);
+
+        /// <summary>
+        /// Mono's WinForms posts every BackgroundWorker event to the first thread that made a
+        /// control, so all forms of the run live on one thread, as they do in the program.
+        /// </summary>
+        private static Control StartUi()
+        {
+            Control control = null;
+            ManualResetEvent ready = new ManualResetEvent(false);
+            Thread thread = new Thread(() =>
+            {
+                control = new Control();
+                control.CreateControl();
+                ready.Set();
+                Application.Run();
+            });
+            thread.IsBackground = true;
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            ready.WaitOne();
+            return control;
+        }
 
         public App()
         {
-            ManualResetEvent shown = new ManualResetEvent(false);
-            thread = new Thread(() =>
+            current = this;
+            ui.Invoke(new Action(() =>
             {
                 Form = new Form1();
-                Form.Shown += (s, e) => shown.Set();
-                Application.Run(Form);
-            });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            Assert.True(shown.WaitOne(30000), "Form1 did not open");
-            watcher = new System.Threading.Timer(Watch, null, 100, 100);
+                Form.Show();
+            }));
         }
 
         public T Get<T>(string field)
@@ -137,84 +156,81 @@ namespace ValteRo.Tests
 
         public bool WaitFor(Func<bool> condition, int milliseconds = 20000)
         {
-            Stopwatch clock = Stopwatch.StartNew();
-            while (clock.ElapsedMilliseconds < milliseconds)
-            {
-                if ((bool)Form.Invoke(condition))
-                {
-                    return true;
-                }
-                Thread.Sleep(100);
-            }
-            return false;
+            return WaitUntil(() => (bool)Form.Invoke(condition), milliseconds);
         }
 
         public bool WaitForMessage(string text, int milliseconds = 20000)
         {
-            Stopwatch clock = Stopwatch.StartNew();
-            while (clock.ElapsedMilliseconds < milliseconds)
-            {
-                if (Messages.Contains(text))
-                {
-                    return true;
-                }
-                Thread.Sleep(100);
-            }
-            return false;
+            return WaitUntil(() => Messages.Contains(text), milliseconds);
         }
 
         public void Connect(string address = "")
         {
+            Click("bunifuButton1");
             Type("textBox1", address);
             Click("Conne_btn");
-            Assert.True(WaitFor(() => Control("DeviceInfo_conn").BackColor == System.Drawing.Color.LawnGreen), "not connected");
+            Assert.True(WaitFor(() => !Get<System.ComponentModel.BackgroundWorker>("backgroundWorker2").IsBusy), "still connecting");
+            Assert.True(Control("DeviceInfo_conn").BackColor == System.Drawing.Color.LawnGreen, string.Join(" | ", Messages));
         }
 
-        private void Watch(object state)
+        private static void Watch(object state)
         {
+            App app = current;
+            if (app == null)
+            {
+                return;
+            }
             foreach (Form open in Application.OpenForms.Cast<Form>().ToList())
             {
                 string kind = open.GetType().Name;
                 if (kind == "MessageBoxForm" && open.Visible)
                 {
                     string text = (string)open.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(open);
-                    Messages.Enqueue(text);
+                    app.Messages.Enqueue(text);
                     open.BeginInvoke(new Action(open.Close));
                 }
-                else if (kind.Contains("FileDialog") && open.Visible && FileAnswer != null)
+                else if (kind == "DialogForm" && open.Visible && app.FileAnswer != null)
                 {
-                    string answer = FileAnswer;
-                    FileAnswer = null;
-                    open.BeginInvoke(new Action(() => AnswerFileDialog(open, answer)));
+                    string answer = app.FileAnswer;
+                    app.FileAnswer = null;
+                    object dialog = open.GetType().GetField("owner", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(open);
+                    open.BeginInvoke(new Action(() =>
+                    {
+                        FileDialogControl<ComboBox>(dialog, "fileNameComboBox").Text = answer;
+                        FileDialogControl<Button>(dialog, "openSaveButton").PerformClick();
+                    }));
                 }
             }
         }
 
-        private static void AnswerFileDialog(Form dialog, string path)
+        private static T FileDialogControl<T>(object dialog, string field)
         {
-            List<Control> all = new List<Control>();
-            Stack<Control> pending = new Stack<Control>(new[] { (Control)dialog });
-            while (pending.Count > 0)
-            {
-                Control next = pending.Pop();
-                all.Add(next);
-                foreach (Control child in next.Controls)
-                {
-                    pending.Push(child);
-                }
-            }
-            all.OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
-            all.OfType<Button>().First(b => b.Text == "Open" || b.Text == "Save" || b.Text == "OK").PerformClick();
+            return (T)typeof(FileDialog).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog);
         }
 
         public void Dispose()
         {
-            watcher.Dispose();
-            if (thread.IsAlive)
+            Form.BeginInvoke(new Action(() =>
             {
-                Ui(() => Form.Close());
+                Get<System.Windows.Forms.Timer>("timer1").Enabled = false;
+                Form.Close();
+            }));
+            Assert.True(WaitUntil(() => Form.IsDisposed, 30000), "Form1 did not close");
+            current = null;
+        }
+
+        public static bool WaitUntil(Func<bool> condition, int milliseconds)
+        {
+            Stopwatch clock = Stopwatch.StartNew();
+            while (!condition())
+            {
+                if (clock.ElapsedMilliseconds > milliseconds)
+                {
+                    return false;
+                }
+                Thread.Sleep(100);
             }
-            thread.Join(30000);
+            return true;
         }
     }
 }
