@@ -5,5 +5,5 @@ cd "$(dirname "$0")"
 dotnet build tests/ValteRo.Tests.csproj -nologo -v quiet
 gcc -shared -fPIC -O2 -o stubs/ptyioctl.so stubs/ptyioctl.c -ldl
 runner=$(ls -d "${NUGET_PACKAGES:-$HOME/.nuget/packages}"/xunit.runner.console/2.9.3/tools/net48)/xunit.console.exe
-MONO_IOMAP=all LD_PRELOAD="$PWD/stubs/ptyioctl.so" xvfb-run -a -s "-screen 0 1280x800x24" \
+MONO_IOMAP=all LD_PRELOAD="$PWD/stubs/ptyioctl.so" timeout 2400 xvfb-run -a -s "-screen 0 1280x800x24" \
     mono "$runner" tests/bin/Debug/net48/ValteRo.Tests.dll -noappdomain -parallel none "$@"

@@ -566,7 +566,7 @@ namespace ValteRo
             // While backgroundWorker1 runs, the request is refused and timer1 is left as it was.
             if (backgroundWorker1.IsBusy)
             {
-                MessageBox.Show(Msg01);
+                MessageBox.Show(MsgW01);
             }
             else
             {
@@ -755,7 +755,7 @@ namespace ValteRo
             
             if (backgroundWorker1.IsBusy)
             {
-                MessageBox.Show(Msg01);
+                MessageBox.Show(MsgW01);
             }
             else
             {

@@ -738,8 +738,8 @@ namespace ValteRo
                         this.serialPort1.DiscardInBuffer();
                         Thread.Sleep(70);
 
-                        // The read-back always requests one register at 0x0000.
-                        message = Build_MODBUS_Frame(FC03, " 00 00", " 00 01");
+                        // The read-back requests the one register that was written.
+                        message = Build_MODBUS_Frame(FC03, LnC == 4 ? " 00 02" : " 00 00", " 00 01");
                         this.serialPort1.Write(message, 0, 8);
                         if (this.OW_flag == 1)
                         {
@@ -786,7 +786,7 @@ namespace ValteRo
 
         /// <summary>
         /// Same sequence as S_TemperatureSetpoint for hysteresis. It writes register 0x0003 when
-        /// LnC is 4, otherwise 0x0001, and reads back 0x0001.
+        /// LnC is 4, otherwise 0x0001, and reads back the same register.
         /// </summary>
         private void S_Hysteresis()
         {
@@ -871,7 +871,7 @@ namespace ValteRo
                         this.serialPort1.DiscardInBuffer();
                         Thread.Sleep(100);
 
-                        message = Build_MODBUS_Frame(FC03, " 00 01", " 00 01");
+                        message = Build_MODBUS_Frame(FC03, LnC == 4 ? " 00 03" : " 00 01", " 00 01");
                         this.serialPort1.Write(message, 0, 8);
                         if (this.OW_flag == 1)
                         {

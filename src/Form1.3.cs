@@ -605,10 +605,10 @@ namespace ValteRo
 
             // The CRC covers the 6 header bytes only.
             crc = ModRTU_CRC(buf, 6);
-            output = crc.ToString("X");
+            output = crc.ToString("X4");
 
-            // Pads the hex text so it can be cut into two 2-character bytes. Example: 0x0ABC gives
-            // "ABC", then "0ABC", then "0A" and "BC".
+            // The hex text has four digits, so it can be cut into two 2-character bytes. Example:
+            // 0x0ABC gives "0ABC", then "0A" and "BC".
             if (output.Length == 3)
             { output = "0" + output; }
 
