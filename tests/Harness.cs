@@ -76,6 +76,8 @@ namespace ValteRo.Tests
 
         public string FileAnswer;
 
+        public Action<Form> Answer;
+
         public Form1 Form;
 
         private static App current;
@@ -186,8 +188,15 @@ namespace ValteRo.Tests
                 if (kind == "MessageBoxForm" && open.Visible)
                 {
                     string text = (string)open.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(open);
+                    Button[] buttons = (Button[])open.GetType().GetField("buttons", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(open);
                     app.Messages.Enqueue(text);
-                    open.BeginInvoke(new Action(open.Close));
+                    open.BeginInvoke(new Action(buttons[0].PerformClick));
+                }
+                else if (kind == "Activation" && open.Visible && app.Answer != null)
+                {
+                    Action<Form> answer = app.Answer;
+                    app.Answer = null;
+                    open.BeginInvoke(new Action(() => answer(open)));
                 }
                 else if (kind == "DialogForm" && open.Visible && app.FileAnswer != null)
                 {
