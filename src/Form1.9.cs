@@ -421,24 +421,24 @@ namespace ValteRo
 
         private void bunifuImageButton3_MouseMove(object sender, MouseEventArgs e)
         {
-            toolTip1.SetToolTip(bunifuImageButton1, "Minimize");
+            toolTip1.SetToolTip(bunifuImageButton3, "Minimize");
         }
 
         private void bunifuImageButton6_MouseMove(object sender, MouseEventArgs e)
         {
-                toolTip1.SetToolTip(bunifuImageButton1, "Maximize");
+                toolTip1.SetToolTip(bunifuImageButton6, "Maximize");
 
 
         }
 
         private void bunifuImageButton4_MouseMove(object sender, MouseEventArgs e)
         {
-            toolTip1.SetToolTip(bunifuImageButton1, "Restore Down");
+            toolTip1.SetToolTip(bunifuImageButton4, "Restore Down");
         }
 
         private void bunifuImageButton2_MouseMove(object sender, MouseEventArgs e)
         {
-            toolTip1.SetToolTip(bunifuImageButton1, "Close");
+            toolTip1.SetToolTip(bunifuImageButton2, "Close");
         }
 
         private void tabPage4_Click(object sender, EventArgs e)

@@ -987,7 +987,7 @@ namespace ValteRo
 		}
 
 		/// <summary>
-		/// The "123" placeholder is replaced by BDM_version and the language code by BDM_lan. With
+		/// The "123" placeholder is replaced by BDM_version and the language code by BDM_lan in capitals. With
 		/// "1.00.00" and DE the query becomes "version=1.00.00&amp;language=DE". When neither De
 		/// nor En is set, url2 keeps its earlier value.
 		/// </summary>
@@ -1001,9 +1001,9 @@ namespace ValteRo
 			}
 			else if (Form1.En)
 			{
-				this.BDM_lan = "EN";
+				this.BDM_lan = "En";
 				this.url1 = "https://www.brivenor.example/application-modules/devicemanager/news.php?version=123&language=EN";
-				this.url2 = this.url1.Replace("123", this.BDM_version).Replace("EN", this.BDM_lan);
+				this.url2 = this.url1.Replace("123", this.BDM_version).Replace("EN", this.BDM_lan.ToUpper());
 			}
 			Uri uri = new Uri(this.url2);
 			HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(uri);
@@ -1068,6 +1068,7 @@ namespace ValteRo
 			{
 				this.English();
 			}
+			this.web_page();
 			try
 			{
 				string[] portNames = System.IO.Ports.SerialPort.GetPortNames();
