@@ -5,7 +5,7 @@ It makes a socat pseudo-terminal pair, links the program's side at /dev/ttyUSB-C
 /dev/serial/by-id/ under the interface's name and answers on its own side: MODBUS RTU from a register
 table that writes change, and the AVR109-style bootloader that keeps the blocks it is sent. The one-wire
 interface echoes every byte it receives. Lines on standard input read or change the table:
-  get hr|ir N      set hr|ir N V      set di BITS      md5      mode
+  get hr|ir N      set hr|ir N V      set di BITS      md5      mode      pause      resume
 """
 import argparse
 import hashlib
@@ -71,6 +71,8 @@ class Device:
         self.frame = b''
         self.pending = b''
         self.lock = threading.Lock()
+        self.running = threading.Event()
+        self.running.set()
 
     def status(self):
         bits = self.di
@@ -188,6 +190,12 @@ class Device:
                 return hashlib.md5(bytes(self.flash[:0x4000])).hexdigest()
             if words[:1] == ['mode']:
                 return 'boot' if self.boot else 'app'
+            if words[:1] == ['pause']:
+                self.running.clear()
+                return 'ok'
+            if words[:1] == ['resume']:
+                self.running.set()
+                return 'ok'
             if words[:2] == ['set', 'di']:
                 self.di = int(words[2], 0)
                 return 'ok'
@@ -241,6 +249,7 @@ def main():
 
     threading.Thread(target=commands, daemon=True).start()
     while True:
+        device.running.wait()
         select.select([port], [], [])
         data = os.read(port, 4096)
         if device.echo:

@@ -101,8 +101,11 @@ namespace ValteRo.Tests
                 app.Connect();
                 Upgrade(app);
                 Assert.True(app.WaitFor(() => app.Get<BunifuCircleProgressbar>("bunifuCircleProgressbar2").Value > 0));
+                // The paused stand-in holds the upgrade in a read (5 s timeout) while the refusals are answered.
+                Assert.Equal("ok", device.Ask("pause"));
                 app.Click("bunifuImageButton2");
                 app.Click("bunifuButton6");
+                Assert.Equal("ok", device.Ask("resume"));
                 Assert.Equal(Enumerable.Repeat(app.Get<string>("MsgW01"), 5), app.Messages);
                 Assert.False(app.Form.IsDisposed);
                 AssertUpgraded(app, device);

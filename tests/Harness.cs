@@ -83,6 +83,8 @@ namespace ValteRo.Tests
 
         private static readonly Control ui = StartUi();
 
+        private static readonly ConcurrentDictionary<Form, bool> answered = new ConcurrentDictionary<Form, bool>();
+
         private static readonly System.Threading.Timer watcher = new System.Threading.Timer(Watch, null, 100, 100);
 
         /// <summary>
@@ -184,7 +186,7 @@ namespace ValteRo.Tests
             foreach (Form open in Application.OpenForms.Cast<Form>().ToList())
             {
                 string kind = open.GetType().Name;
-                if (kind == "MessageBoxForm" && open.Visible)
+                if (kind == "MessageBoxForm" && open.Visible && answered.TryAdd(open, true))
                 {
                     string text = (string)open.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(open);
                     Button[] buttons = (Button[])open.GetType().GetField("buttons", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(open);
