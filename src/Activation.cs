@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Resources;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using ValteRo.Language;
@@ -24,21 +25,21 @@ namespace ValteRo
 
         public Activation()
         {
-            bool de = Form1.De;
-            Text = de ? LangResDE.ActivForm_Head : LangResEN.ActivForm_Head;
+            ResourceManager texts = Form1.De ? LangResDE.ResourceManager : LangResEN.ResourceManager;
+            Text = texts.GetString("ActivForm_Head");
             ClientSize = new Size(460, 250);
             FormBorderStyle = FormBorderStyle.FixedDialog;
             StartPosition = FormStartPosition.CenterScreen;
-            Controls.Add(new Label { Text = de ? LangResDE.ActivForm_SubHead : LangResEN.ActivForm_SubHead, Location = new Point(12, 9), Size = new Size(436, 60) });
-            AddRow(de ? LangResDE.ActivForm_LicenCode : LangResEN.ActivForm_LicenCode, Licen_Code, 80);
-            AddRow(de ? LangResDE.ActivForm_LicenPass : LangResEN.ActivForm_LicenPass, Licen_Pass, 115);
-            AddRow(de ? LangResDE.ActivForm_LicenEmail : LangResEN.ActivForm_LicenEmail, Licen_Email, 150);
+            Controls.Add(new Label { Text = texts.GetString("ActivForm_SubHead"), Location = new Point(12, 9), Size = new Size(436, 60) });
+            AddRow(texts.GetString("ActivForm_LicenCode"), Licen_Code, 80);
+            AddRow(texts.GetString("ActivForm_LicenPass"), Licen_Pass, 115);
+            AddRow(texts.GetString("ActivForm_LicenEmail"), Licen_Email, 150);
             Licen_Pass.UseSystemPasswordChar = true;
-            btnOK.Text = de ? LangResDE.ActivForm_Btn_Act : LangResEN.ActivForm_Btn_Act;
+            btnOK.Text = texts.GetString("ActivForm_Btn_Act");
             btnOK.DialogResult = DialogResult.OK;
             btnOK.Enabled = false;
             btnOK.SetBounds(254, 205, 90, 28);
-            btnCancel.Text = de ? LangResDE.ActivForm_Btn_Can : LangResEN.ActivForm_Btn_Can;
+            btnCancel.Text = texts.GetString("ActivForm_Btn_Can");
             btnCancel.DialogResult = DialogResult.Cancel;
             btnCancel.SetBounds(358, 205, 90, 28);
             Controls.Add(btnOK);
