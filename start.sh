@@ -10,4 +10,6 @@ device=$!
 trap 'kill $device' EXIT
 read -r ready <&3 && [ "$ready" = ready ] || exit 1
 cat <&3 &
-MONO_IOMAP=all LD_PRELOAD="$PWD/stubs/ptyioctl.so" mono src/bin/Debug/net48/ValteRo.exe
+screen=()
+[ -n "${DISPLAY:-}" ] || screen=(xvfb-run -a -s "-screen 0 1280x800x24")
+MONO_IOMAP=all LD_PRELOAD="$PWD/stubs/ptyioctl.so" "${screen[@]}" mono src/bin/Debug/net48/ValteRo.exe
