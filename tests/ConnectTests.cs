@@ -49,6 +49,8 @@ namespace ValteRo.Tests
                 app.Click("bunifuButton1");
                 app.Click("Conne_btn");
                 Assert.True(app.WaitForMessage(app.Get<string>("Msg01")));
+                // The refused connect's worker still runs on after Msg01; a click while it is busy is ignored.
+                Assert.True(app.WaitFor(() => !app.Get<System.ComponentModel.BackgroundWorker>("backgroundWorker2").IsBusy), "still connecting");
                 app.Type("textBox1", "02");
                 app.Click("Conne_btn");
                 Assert.True(app.WaitForMessage(app.Get<string>("MsgE01")));
