@@ -94,11 +94,21 @@ namespace ValteRo.Tests
         private static Control StartUi()
         {
             Control control = null;
+            Exception error = null;
             ManualResetEvent ready = new ManualResetEvent(false);
             Thread thread = new Thread(() =>
             {
-                control = new Control();
-                control.CreateControl();
+                try
+                {
+                    control = new Control();
+                    control.CreateControl();
+                }
+                catch (Exception e)
+                {
+                    error = e;
+                    ready.Set();
+                    return;
+                }
                 ready.Set();
                 Application.Run();
             });
@@ -106,6 +116,10 @@ namespace ValteRo.Tests
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
             ready.WaitOne();
+            if (error != null)
+            {
+                throw error;
+            }
             return control;
         }
 
