@@ -6,6 +6,7 @@ It makes a socat pseudo-terminal pair, links the program's side at /dev/ttyUSB-C
 table that writes change, and the AVR109-style bootloader that keeps the blocks it is sent. The one-wire
 interface echoes every byte it receives. Lines on standard input read or change the table:
   get hr|ir N      set hr|ir N V      set di BITS      md5      mode      pause      resume
+  prompt (answer at once)      identity TEXT (the FC04 identity text)      corrupt (spoil each reply's CRC)
 """
 import argparse
 import hashlib
@@ -73,6 +74,9 @@ class Device:
         self.lock = threading.Lock()
         self.running = threading.Event()
         self.running.set()
+        self.prompt = False
+        self.identity = IDENTITY
+        self.corrupt = False
 
     def status(self):
         bits = self.di
@@ -93,7 +97,7 @@ class Device:
         function, first, value = request[1], int.from_bytes(request[2:4], 'big'), int.from_bytes(request[4:6], 'big')
         head = bytes([self.address, function])
         if function == 4 and first == 0 and value == 0x20:
-            return head + b'\x40' + IDENTITY.encode()
+            return head + b'\x40' + self.identity.encode()
         if function == 4:
             data = self.registers(self.ir, first, value)
         elif function == 3:
@@ -106,7 +110,8 @@ class Device:
         else:
             return b''
         reply = head + bytes([len(data)]) + data
-        return reply + crc16(reply)
+        reply += crc16(reply)
+        return reply[:-1] + bytes([reply[-1] ^ 0xFF]) if self.corrupt else reply
 
     def write(self, register, value):
         if register != 16:
@@ -196,6 +201,12 @@ class Device:
             if words[:1] == ['resume']:
                 self.running.set()
                 return 'ok'
+            if words[:1] in (['prompt'], ['corrupt']):
+                setattr(self, words[0], True)
+                return 'ok'
+            if words[:1] == ['identity']:
+                self.identity = line.strip()[len('identity '):]
+                return 'ok'
             if words[:2] == ['set', 'di']:
                 self.di = int(words[2], 0)
                 return 'ok'
@@ -252,15 +263,17 @@ def main():
         device.running.wait()
         select.select([port], [], [])
         data = os.read(port, 4096)
-        if device.echo:
-            os.write(port, data)
         reply, delayed = device.receive(data)
-        if reply:
-            if delayed:
-                time.sleep(0.05)
-            written = 0
-            while written < len(reply):
-                written += os.write(port, reply[written:])
+        echo = data if device.echo else b''
+        # A prompt device sends its answer together with the echo; otherwise a MODBUS answer comes 50 ms later.
+        if delayed and not device.prompt:
+            os.write(port, echo)
+            echo = b''
+            time.sleep(0.05)
+        reply = echo + reply
+        written = 0
+        while written < len(reply):
+            written += os.write(port, reply[written:])
 
 
 if __name__ == '__main__':

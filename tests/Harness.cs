@@ -197,7 +197,8 @@ namespace ValteRo.Tests
             {
                 return;
             }
-            foreach (Form open in Application.OpenForms.Cast<Form>().ToList())
+            // The newest form first: a message box shown over another must close before it.
+            foreach (Form open in Application.OpenForms.Cast<Form>().Reverse().ToList())
             {
                 string kind = open.GetType().Name;
                 if (kind == "MessageBoxForm" && open.Visible && answered.TryAdd(open, true))
@@ -234,6 +235,8 @@ namespace ValteRo.Tests
 
         public void Dispose()
         {
+            // A form does not close while one of its message boxes is still up.
+            WaitUntil(() => !Application.OpenForms.Cast<Form>().Any(open => open.GetType().Name == "MessageBoxForm"), 10000);
             Form.BeginInvoke(new Action(() =>
             {
                 Get<System.Windows.Forms.Timer>("timer1").Enabled = false;
