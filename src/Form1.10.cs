@@ -871,22 +871,23 @@ namespace ValteRo
                 // Factory_Default differs.
                 byte[] Fact_Param = Build_MODBUS_Frame(FC06, " 00 10", Factory_Default);
 
-                // An exception in this block is dropped without any message. In that case timer1
-                // stays stopped, because the re-enable branch inside is skipped.
+                // Cleared so that only this write decides the outcome. An exception in this block
+                // shows MsgE10, and timer1 stays stopped, because the re-enable branch inside is
+                // skipped.
+                errorcount = 0;
                 try
                 {
                     // Only the first 8 bytes of the frame are sent. A Modbus RTU single-register
                     // write is 1 address + 1 function + 2 register + 2 value + 2 CRC = 8 bytes.
                     // The frame built above must be at least that long, or Write throws and the
-                    // catch below drops the exception.
+                    // catch below shows MsgE10.
                     serialPort1.Write(Fact_Param, 0, 8);
 
                     //Wait till confirmation comes 
                     Thread.Sleep(500);
 
-                    // errorcount is not cleared before this write; it is cleared only in the error
-                    // branch. A count left over from an earlier operation sends this click
-                    // straight to MsgE10 and is then reset to 0.
+                    // errorcount was cleared before this write, so a count left over from an
+                    // earlier operation does not send this click to MsgE10.
                     if (errorcount == 0)
                     {
                         // timer1 is restarted only when label39 reads exactly "Active". Every
@@ -919,6 +920,7 @@ namespace ValteRo
                 // Runs whether the write succeeded, failed or threw, so the parameter view is
                 // reloaded from the device after every attempt.
                 Read_Param();
+                    System.Windows.Forms.MessageBox.Show(MsgE10);
             }
         }
 
@@ -947,7 +949,9 @@ namespace ValteRo
                 // Set_Default_Param instead.
                 byte[] Def_Param = Build_MODBUS_Frame(FC06, " 00 10", Set_Default_Param);
 
-                // An exception here is dropped silently, and timer1 then stays stopped.
+                // Cleared as in Factory_Defalut_Click. An exception here shows MsgE10, and timer1
+                // then stays stopped.
+                errorcount = 0;
                 try
                 {
                     // As in Factory_Defalut_Click, exactly 8 bytes go out. That matches a
@@ -957,8 +961,7 @@ namespace ValteRo
                     //Wait till confirmation comes 
                     Thread.Sleep(500);
 
-                    // As above, a nonzero errorcount from before this click leads to MsgE10 even
-                    // when the write itself went out.
+                    // As above, errorcount was cleared before this write.
                     if (errorcount == 0)
                     {
                         if (label39.Text == "Active")
@@ -989,6 +992,7 @@ namespace ValteRo
                 // Runs after every attempt, including one whose write threw, so the shown
                 // parameters always come back from the device.
                 Read_Param();
+                    System.Windows.Forms.MessageBox.Show(MsgE10);
             }
         }
     }

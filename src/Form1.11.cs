@@ -36,6 +36,9 @@ namespace ValteRo
             // Writes Store_Default_Param to register 0x0010 with FC06.
             message = Build_MODBUS_Frame(FC06, " 00 10", Store_Default_Param);
 
+            // Cleared so that a count left by an earlier operation does not report this write as
+            // failed.
+            errorcount = 0;
             try
             {
                 this.serialPort1.Write(message, 0, 8);
@@ -43,8 +46,8 @@ namespace ValteRo
                 // queries it.
                 Thread.Sleep(500);
 
-                // errorcount is raised by the parameter write methods. A nonzero count is reported
-                // once and reset here.
+                // errorcount was cleared before the write. A nonzero count is reported once and
+                // reset here.
                 if(errorcount == 0)
                 {
                     // Polling resumes only when label39 reads "Active"; any other text leaves it
@@ -69,9 +72,9 @@ namespace ValteRo
                 }
             }
 
-            catch (Exception) { }
+            catch (Exception) { MessageBox.Show(MsgE10); }
 
-            // Runs even when the write threw, because exceptions above are swallowed.
+            // Runs even when the write threw, after MsgE10 has reported it.
             Read_Param();
         }
 
@@ -665,10 +668,10 @@ namespace ValteRo
                     return;
                 }
 
-                // Invoke reads the text on the UI thread. The text must be a decimal integer, or
-                // Convert.ToInt64 throws here, outside the try block. Reading into a long first
-                // lets the range check reject values that would overflow Int16.
-                Setpoint_txt.Invoke((MethodInvoker)(() => { checkval = Convert.ToInt64(Setpoint_txt.Text); }));
+                // Invoke reads the text on the UI thread. Text that is no decimal integer within a
+                // long counts as out of range. Reading into a long first lets the range check
+                // reject values that would overflow Int16.
+                Setpoint_txt.Invoke((MethodInvoker)(() => { checkval = long.TryParse(Setpoint_txt.Text, out long value) ? value : long.MaxValue; }));
 
                 // Accepts -32767 to 32767.
                 if ((checkval < 32768) && (checkval > -32768))
@@ -815,7 +818,7 @@ namespace ValteRo
                     return;
                 }
 
-                Hyste_txt.Invoke((MethodInvoker)(() => { checkval = Convert.ToInt64(Hyste_txt.Text); }));
+                Hyste_txt.Invoke((MethodInvoker)(() => { checkval = long.TryParse(Hyste_txt.Text, out long value) ? value : long.MaxValue; }));
 
                 if ((checkval < 32768) && (checkval > -32768))
                 {
@@ -937,7 +940,7 @@ namespace ValteRo
                     MessageBox.Show(Msg05);
                     return;
                 }
-                highWar_txt.Invoke((MethodInvoker)(() => { checkval = Convert.ToInt64(highWar_txt.Text); }));
+                highWar_txt.Invoke((MethodInvoker)(() => { checkval = long.TryParse(highWar_txt.Text, out long value) ? value : long.MaxValue; }));
 
                 if ((checkval < 32768) && (checkval > -32768))
                 {
@@ -1051,7 +1054,7 @@ namespace ValteRo
                     return;
                 }
 
-                lowWar_txt.Invoke((MethodInvoker)(() => { checkval = Convert.ToInt64(lowWar_txt.Text); }));
+                lowWar_txt.Invoke((MethodInvoker)(() => { checkval = long.TryParse(lowWar_txt.Text, out long value) ? value : long.MaxValue; }));
 
                 if ((checkval < 32768) && (checkval > -32768))
                 {

@@ -32,9 +32,10 @@ namespace ValteRo {
                         errorcount++;
                         MessageBox.Show(Msg05);
                     } else {
-                        // Text box reads go through Invoke so they run on the UI thread.
+                        // Text box reads go through Invoke so they run on the UI thread. Text
+                        // that is no whole number within a long counts as out of range.
                         HighWarPro_txt.Invoke((Action)delegate {
-                            checkval = Convert.ToInt64(HighWarPro_txt.Text);
+                            checkval = long.TryParse(HighWarPro_txt.Text, out long value) ? value : long.MaxValue;
                         });
 
                         // These bounds keep the value inside Int16 so Convert.ToInt16 below cannot
@@ -168,7 +169,7 @@ namespace ValteRo {
                         MessageBox.Show(Msg05);
                     } else {
                         LowWarPro_txt.Invoke((Action)delegate {
-                            checkval = Convert.ToInt64(LowWarPro_txt.Text);
+                            checkval = long.TryParse(LowWarPro_txt.Text, out long value) ? value : long.MaxValue;
                         });
 
                         if (checkval < 32768L && checkval > -32768L) {

@@ -1014,6 +1014,7 @@ namespace ValteRo
 
                 if ((String.IsNullOrEmpty(textBox1.Text) && textBox1.Enabled == true))
                 {
+                    errorcount++;
                     MessageBox.Show(Msg01);
                 }
                 else
@@ -1085,6 +1086,7 @@ namespace ValteRo
 
                 if ((String.IsNullOrEmpty(textBox1.Text) && textBox1.Enabled == true))
                 {
+                    errorcount++;
                     MessageBox.Show(Msg01);
                 }
                 else
@@ -1214,6 +1216,7 @@ namespace ValteRo
 
                 if ((String.IsNullOrEmpty(textBox1.Text) && textBox1.Enabled == true))
                 {
+                    errorcount++;
                     MessageBox.Show(Msg01);
                 }
                 else
@@ -1323,6 +1326,7 @@ namespace ValteRo
 
                 if ((String.IsNullOrEmpty(textBox1.Text) && textBox1.Enabled == true))
                 {
+                    errorcount++;
                     MessageBox.Show(Msg01);
                 }
                 else

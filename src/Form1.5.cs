@@ -37,10 +37,11 @@ namespace ValteRo
                 ushort[] WriteRegMovCheck = new ushort[10];
                 ushort[] WriteRegParCheck = new ushort[10];
 
-                // An empty, enabled textBox1 stops the method before any byte is sent, and no
+                // An empty, enabled textBox1 stops the method before any byte is sent, and an
                 // error is counted.
                 if (string.IsNullOrEmpty(textBox1.Text) && textBox1.Enabled)
                 {
+                    errorcount++;
                     MessageBox.Show(Msg01);
                 }
                 else
@@ -150,6 +151,7 @@ namespace ValteRo
 
                 if (string.IsNullOrEmpty(textBox1.Text) && textBox1.Enabled)
                 {
+                    errorcount++;
                     MessageBox.Show(Msg01);
                 }
                 else
@@ -187,11 +189,9 @@ namespace ValteRo
 
                         }
 
-                        serialPort1.DiscardOutBuffer();
-                        serialPort1.DiscardInBuffer();
-
                         // Eight reads match the FC06 echo length. A device that sends fewer bytes
-                        // ends in a timeout after 3 s.
+                        // ends in a timeout after 3 s. Nothing is discarded before them, so a reply
+                        // that has already arrived is read too.
                         for (i = 0; i < 8; i++)                             //Read back the 8 bytes written.
                         {
                             WriteRegMovCheck[i] = (ushort)serialPort1.ReadByte();
@@ -215,9 +215,6 @@ namespace ValteRo
                             while (serialPort1.ReadByte() != move_commandMB[7]) ;		//Skip the echo for the OW version, as the write with RTS toggling mucks with the read buffer.
 
                         }
-
-                        serialPort1.DiscardOutBuffer();
-                        serialPort1.DiscardInBuffer();
 
                         for (i = 0; i < 7; i++)
                         {
@@ -302,6 +299,7 @@ namespace ValteRo
 
                 if (string.IsNullOrEmpty(textBox1.Text) && textBox1.Enabled)
                 {
+                    errorcount++;
                     MessageBox.Show(Msg01);
                 }
                 else
@@ -468,8 +466,8 @@ namespace ValteRo
 
         /// <summary>
         /// Writes Setpoint_txt to holding register 0x0000 with FC06, then reads it back with FC03
-        /// and compares. errorcount grows by one per refused, failed or unconfirmed attempt, and
-        /// stays unchanged when textBox1 is empty.
+        /// and compares. errorcount grows by one per refused, failed or unconfirmed attempt,
+        /// including an empty textBox1.
         /// </summary>
         private void Set_TemperatureSetpoint()
         {
@@ -496,6 +494,7 @@ namespace ValteRo
 
                 if (string.IsNullOrEmpty(textBox1.Text) && textBox1.Enabled)
                 {
+                    errorcount++;
                     MessageBox.Show(Msg01);
                 }
                 else
@@ -513,8 +512,8 @@ namespace ValteRo
                         }
                     }
 
-                    // An empty entry counts as an error only while the box is enabled. An empty
-                    // textBox1 above shows Msg01 without counting one.
+                    // An empty entry counts as an error only while the box is enabled, as does an
+                    // empty textBox1 above.
                     if (string.IsNullOrEmpty(Setpoint_txt.Text) && Setpoint_txt.Enabled)
                     {
                         errorcount++;
@@ -732,6 +731,7 @@ namespace ValteRo
 
                 if (string.IsNullOrEmpty(textBox1.Text) && textBox1.Enabled)
                 {
+                    errorcount++;
                     MessageBox.Show(Msg01);
                 }
                 else
@@ -921,6 +921,7 @@ namespace ValteRo
 
                 if (string.IsNullOrEmpty(textBox1.Text) && textBox1.Enabled)
                 {
+                    errorcount++;
                     MessageBox.Show(Msg01);
                 }
                 else
@@ -1110,6 +1111,7 @@ namespace ValteRo
 
                 if (string.IsNullOrEmpty(textBox1.Text) && textBox1.Enabled)
                 {
+                    errorcount++;
                     MessageBox.Show(Msg01);
                 }
                 else
@@ -1298,6 +1300,7 @@ namespace ValteRo
 
                 if (string.IsNullOrEmpty(textBox1.Text) && textBox1.Enabled)
                 {
+                    errorcount++;
                     MessageBox.Show(Msg01);
                 }
                 else

@@ -28,10 +28,11 @@ namespace ValteRo
 
 
                 // The empty check applies only while textBox1 is enabled; when it is disabled, an
-                // empty value passes.
+                // empty value passes. An empty address counts as an error, since nothing is written.
                 if (string.IsNullOrEmpty(textBox1.Text) && textBox1.Enabled == true)
                 {    // 01  Check Textbox has text
 
+                    errorcount++;
                     MessageBox.Show(Msg01);
                     return;
                 }
@@ -216,6 +217,7 @@ namespace ValteRo
                 if (string.IsNullOrEmpty(textBox1.Text) && textBox1.Enabled == true)
                 {    // 01  Check Textbox has text
 
+                    errorcount++;
                     MessageBox.Show(Msg01);
                     return;
                 }
@@ -318,10 +320,10 @@ namespace ValteRo
 
                     catch
                     {
-                        // A failed exchange here only counts an error, with no message and no
-                        // field reset. The click handler then leaves the timer stopped and shows
-                        // nothing.
+                        // A failed exchange here counts an error and shows Msg03, with no field
+                        // reset. The click handler then leaves the timer stopped.
                         errorcount++;
+                        MessageBox.Show(Msg03);
                         return;
                     }
                 }
@@ -975,8 +977,8 @@ namespace ValteRo
                 {
 
                     // Any failed read ends here with MsgE12 and the timer left stopped. The count
-                    // is not reset here; Read_Param zeroes it at the start of its next call.
-                    errorcount++;
+                    // is reset so that it does not fail the next operation.
+                    errorcount = 0;
                     MessageBox.Show(MsgE12);
 
                 }
@@ -1064,10 +1066,10 @@ namespace ValteRo
                 boxIndex = 0;
                 for (int row = 4; row < 10; row++)
                 {
-                    // short.Parse throws OverflowException outside -32768..32767, and a
-                    // non-numeric row throws FormatException; either propagates out of this
-                    // handler.
-                    values[row] = short.Parse(fileLines[row]);
+                    // A missing row, a non-numeric row or one outside -32768..32767 shows
+                    // MsgE12 and ends the load.
+                    if (!short.TryParse(fileLines[row], out short value)) { MessageBox.Show(MsgE12); return; }
+                    values[row] = value;
                     values[row] = CelsiustoFahrenheit(values[row]);
                     TBtxt[boxIndex].Text = values[row].ToString();
                     boxIndex++;
@@ -1079,7 +1081,7 @@ namespace ValteRo
             for (int row = 4; row < 10; row++)
             {
                 // Celsius path: Div10Round turns tenths into whole degrees, so 250 is shown as 25.
-                values[row] = int.Parse(fileLines[row]);
+                if (!int.TryParse(fileLines[row], out values[row])) { MessageBox.Show(MsgE12); return; }
                 values[row] = Div10Round(values[row]);
                 TBtxt[boxIndex].Text = values[row].ToString();
                 boxIndex++;

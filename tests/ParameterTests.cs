@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using Xunit;
 
 namespace ValteRo.Tests
@@ -47,7 +48,7 @@ namespace ValteRo.Tests
         }
 
         [Fact]
-        public void Write_parameters_refuses_an_empty_box()
+        public void Write_parameters_refuses_an_empty_box_and_text_that_is_no_number()
         {
             using (Device device = new Device("--interface onewire"))
             using (App app = new App())
@@ -59,6 +60,11 @@ namespace ValteRo.Tests
                 app.Click("WriteParam_btn");
                 Assert.Contains(app.Get<string>("Msg05"), app.Messages);
                 Assert.Equal(60, device.Hr(0));
+                app.Type("Hyste_txt", "5");
+                app.Type("HighWarPro_txt", "5-");
+                app.Click("WriteParam_btn");
+                Assert.Equal(new[] { "Msg05", "MsgW04", "MsgE10" }.Select(app.Get<string>), app.Messages);
+                Assert.Equal(66, device.Hr(0));
             }
         }
 
@@ -79,6 +85,9 @@ namespace ValteRo.Tests
                 Assert.Contains(app.Get<string>("Msg07"), app.Messages);
                 Assert.Equal(75, device.Hr(5));
                 Assert.Equal(System.Drawing.Color.White, app.Control("highWar_txt").BackColor);
+                app.Type("textBox1", "");
+                app.Click("Set_HiWarproc");
+                Assert.Equal(new[] { "MsgW04", "Msg07", "Msg01" }.Select(app.Get<string>), app.Messages);
             }
         }
 
@@ -106,6 +115,11 @@ namespace ValteRo.Tests
                 app.Click("LoadFile_btn");
                 Assert.Equal("150", app.Text("Setpoint_txt"));
                 Assert.Equal("50", app.Text("LowWarPro_txt"));
+                File.WriteAllLines(file, lines.Take(6));
+                app.FileAnswer = file;
+                app.Click("LoadFile_btn");
+                Assert.Contains(app.Get<string>("MsgE12"), app.Messages);
+                Assert.Equal("50", app.Text("LowWarPro_txt"));
                 File.Delete(file);
             }
         }
@@ -129,6 +143,22 @@ namespace ValteRo.Tests
                 Assert.Equal("61", app.Text("Setpoint_txt"));
                 Assert.Equal(61, device.Hr(0));
                 Assert.DoesNotContain(app.Get<string>("MsgE10"), app.Messages);
+            }
+        }
+
+        [Fact]
+        public void Reset_counters_reads_back_a_reply_that_comes_with_the_echo()
+        {
+            using (Device device = new Device("--interface onewire"))
+            using (App app = new App())
+            {
+                app.Connect();
+                app.Click("bunifuButton3");
+                device.Ask("set hr 13 4");
+                device.Ask("prompt");
+                app.Click("bunifuButton11");
+                Assert.Equal(2, app.Messages.Count(message => message == app.Get<string>("Msg10")));
+                Assert.Equal(0, device.Hr(13));
             }
         }
 
