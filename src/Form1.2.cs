@@ -216,14 +216,13 @@ namespace ValteRo
                     }
                 }
                 else if(INV_buffer[0] == 0 && OW_flag == 1){
+                    serialPort1.Close();
                     DeviceInfo_conn.Text = "COM Port is Not Available";
                     DeviceInfo_conn.BackColor = System.Drawing.Color.MistyRose;
                     timer1.Enabled = false;
-                    DeviceInfo_conn.BackColor = System.Drawing.Color.White;
                     Soft_info.BackColor = System.Drawing.Color.White;
                     this.updted_DeviceInfo.BackColor = System.Drawing.Color.White;
                     this.updted_SoftInfo.BackColor = System.Drawing.Color.White;
-                    DeviceInfo_conn.Text = "?";
                     Soft_info.Text = "?";
                     this.updted_DeviceInfo.Text = "?";
                     this.updted_SoftInfo.Text = "?";
@@ -414,8 +413,9 @@ namespace ValteRo
                         // characters, and a '$' stays in the string.
                         product_verion = System.Text.Encoding.ASCII.GetString(MODBUS_byte_array,3,55);
 
-                        // Any reply whose text contains "BHTC" marks the link as MODBUS.
-                        if (product_verion.Contains("BHTC"))
+                        // A reply whose text contains "BHTC", but not the wrong-interface marker
+                        // "xBHTC", marks the link as MODBUS.
+                        if (product_verion.Contains("BHTC") && !product_verion.Contains("xBHTC"))
                         {
                                 MOD_validate = 1;
 
@@ -467,9 +467,9 @@ namespace ValteRo
                             serialPort1.Close();
                         }
 
-                        // BeginInvoke runs delegates in the order they were queued, so this update
-                        // is applied after any reset queued above. The '$' terminator is removed
-                        // before display.
+                        // Only a validated MODBUS reply is shown, so a reset queued above stays.
+                        // The '$' terminator is removed before display.
+                        if (MOD_validate == 1)
                         this.BeginInvoke((MethodInvoker)delegate ()
                         {
                             DeviceInfo_conn.Text = product_verion.Replace("$", "");
@@ -543,7 +543,8 @@ namespace ValteRo
                 // parse throws. INV_buffer[0] still 0 means the probe got no reply.
                 if (INV_buffer[0] == 0 && OW_flag == 0)
                 {
-                    if (System.String.IsNullOrEmpty(textBox1.Text) && textBox1.Enabled == true)
+                    // An address that is not hex is refused like an empty one.
+                    if ((System.String.IsNullOrEmpty(textBox1.Text) && textBox1.Enabled == true) || !int.TryParse(textBox1.Text, System.Globalization.NumberStyles.HexNumber, null, out deviceIDhex))
                     {
                         serialPort1.Close();
                         DeviceInfo_conn.BackColor = System.Drawing.Color.White;
@@ -562,8 +563,7 @@ namespace ValteRo
                     {
 
                         // On an unanswered probe with OW_flag 0, the same FC04 read is tried once
-                        // more.
-                        deviceIDhex = int.Parse(textBox1.Text, System.Globalization.NumberStyles.HexNumber);
+                        // more with the address parsed above.
                         deviceID = deviceIDhex.ToString("X");
                         if (deviceIDhex >= 0 & deviceIDhex < 256 & deviceID.Length == 1)
                         {
@@ -604,7 +604,7 @@ namespace ValteRo
 
                             product_verion = System.Text.Encoding.ASCII.GetString(MODBUS_byte_array,3,55);
 
-                            if (product_verion.Contains("BHTC"))
+                            if (product_verion.Contains("BHTC") && !product_verion.Contains("xBHTC"))
                             {
                                         MOD_validate = 1;
 

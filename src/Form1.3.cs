@@ -27,9 +27,8 @@ namespace ValteRo
             {
                 if (String.IsNullOrEmpty(textBox1.Text) == false || textBox1.Enabled == false)
                 {
-                    // int.Parse sits outside the try blocks, so text that is not hex throws
-                    // straight to the caller.
-                    deviceIDhex = int.Parse(textBox1.Text, System.Globalization.NumberStyles.HexNumber);
+                    // Text that is not hex counts as an address out of range.
+                    if (!int.TryParse(textBox1.Text, System.Globalization.NumberStyles.HexNumber, null, out deviceIDhex)) { deviceIDhex = -1; }
                     deviceID = deviceIDhex.ToString("X");
                     if ((deviceIDhex >= 0 & deviceIDhex < 256) == false)
                     {
@@ -246,6 +245,10 @@ namespace ValteRo
                             DeviceInfo_conn.BackColor = Color.MistyRose;
                             timer1.Enabled = false;
                         }
+                        else
+                        {
+                            MessageBox.Show(MsgE01);
+                        }
                     }
                 }
             }
@@ -269,7 +272,7 @@ namespace ValteRo
                 #region
                 if (String.IsNullOrEmpty(textBox1.Text) == false || textBox1.Enabled == false)
                 {
-                    deviceIDhex = int.Parse(textBox1.Text, System.Globalization.NumberStyles.HexNumber);
+                    if (!int.TryParse(textBox1.Text, System.Globalization.NumberStyles.HexNumber, null, out deviceIDhex)) { deviceIDhex = -1; }
                     deviceID = deviceIDhex.ToString("X");
 
                     if ((deviceIDhex >= 0 & deviceIDhex < 256) == false)
@@ -481,8 +484,8 @@ namespace ValteRo
                                 Soft_info.Text = Info[0];
                                 DeviceInfo_conn.BackColor = Color.LawnGreen;
                                 Soft_info.BackColor = Color.LawnGreen;
-                                Thread.Sleep(100);
                             });
+                            Thread.Sleep(100);
                             Field_update();
 
                             this.BeginInvoke((MethodInvoker)delegate ()

@@ -61,13 +61,14 @@ namespace ValteRo
                         }
 
                         // Only the last reply byte is compared, against the high byte of
-                        // ModRTU_CRC over the first six bytes. On a mismatch Disconnect is called,
-                        // but the method carries on and still parses and shows the value.
+                        // ModRTU_CRC over the first six bytes. On a mismatch Disconnect is called
+                        // and the method returns false without parsing the value.
                         if ((byte)((ModRTU_CRC(func, 6) >> 8)) != rcvBufHex[6])
                         {
                             /*********   Enable Configuration Tab & Boot Tab ******/
                             tabPage1.Show();
                             Disconnect();
+                            return false;
                         }
 
                         string firstNibble = rcvBufHex[3].ToString("X");
@@ -106,6 +107,7 @@ namespace ValteRo
                         if ((byte)((ModRTU_CRC(func, 6) >> 8)) != rcvBufDec[6])
                         {
                             Disconnect();
+                            return false;
                         }
 
                         string firstNibble_1 = rcvBufDec[3].ToString("X");
@@ -196,8 +198,8 @@ namespace ValteRo
         }
         /// <summary>
         /// Reads Eighteen holding registers from address 0 and fills the setpoint and temperature
-        /// labels, in °F when FnotC is 2 and otherwise in °C. Returns false only after an
-        /// exception, having disconnected.
+        /// labels, in °F when FnotC is 2 and otherwise in °C. Returns false after an exception or
+        /// a reply from another address, having disconnected.
         /// </summary>
         private bool device_status_holdingReg()
         {
@@ -237,12 +239,13 @@ namespace ValteRo
                 }
 
                 // Checks only that the reply carries the device address sent in the request. As
-                // with the CRC checks, parsing continues after Disconnect.
+                // with the CRC checks, a mismatch disconnects and returns false.
                 if (func[0] != ComDevice_Rx[0])
                 {
                     /*********   Enable Configuration Tab & Boot Tab ******/
                     tabPage1.Show();
                     Disconnect();
+                    return false;
                 }
 
                 /******** remove headers unnecessary data ********/
@@ -379,6 +382,7 @@ namespace ValteRo
                     /*********   Enable Configuration Tab & Boot Tab ******/
                     tabPage1.Show();
                     Disconnect();
+                    return false;
                 }
 
                 /******************/
@@ -520,6 +524,7 @@ namespace ValteRo
                     /*********   Enable Configuration Tab & Boot Tab ******/
                     tabPage1.Show();
                     Disconnect();
+                    return false;
                 }
 
                 string firstNibble = rcvBufDec[3].ToString("X");
@@ -627,7 +632,7 @@ namespace ValteRo
                 }
 
                 /***** UOT and sensor threshold colors *****/
-                if (Return_Value[1] > Actual_Temp)
+                if (Int16.Parse(Cabinate_Pressure) > Actual_Temp)
                 {
                     bunifuCustomLabel9.ForeColor = Color.Gold;
                 }

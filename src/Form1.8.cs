@@ -77,6 +77,7 @@ namespace ValteRo
                 {
                     tabPage1.Show();
                     this.Disconnect();
+                    return false;
                 }
                 #endregion
 

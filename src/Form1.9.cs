@@ -500,7 +500,8 @@ namespace ValteRo
         }
         private void Disconnect()
         {
-            tabPage1.Show();
+            bunifuPages1.SelectedTab = tabPage1;
+            Status_timer?.Dispose();
             serialPort1.Close();   //When the port closes, it should go to Tab1
             timer1.Enabled = false;
             If_Inactive();
@@ -546,27 +547,27 @@ namespace ValteRo
         private void backgroundWorker2_DoWork(object sender, DoWorkEventArgs e)
         {
             New_validate_interface();
-            // The buttons below are swapped even when neither interface validated.
+            // The buttons below are swapped only when one interface validated.
             if ((OW_validate == 1 || MOD_validate == 1))
             {
                 Thread.Sleep(100);
                 Check_Commnication();
                 // Due time 0 makes the first Status_update run immediately on a thread-pool
-                // thread. Each connect assigns a new timer to Status_timer.
+                // thread. Each connect assigns a new timer to Status_timer; Disconnect disposes it.
                 Status_timer = new System.Threading.Timer(_ => { Status_update(); }, null, 0, 21600000); // every 6 hours
-            }
-            if (Conne_btn.InvokeRequired)
+                if (Conne_btn.InvokeRequired)
 
-            {
+                {
 
-                Conne_btn.Invoke(new MethodInvoker(delegate { Conne_btn.Visible = false; }));
-            }
-            if (DisConne_btn.InvokeRequired)
+                    Conne_btn.Invoke(new MethodInvoker(delegate { Conne_btn.Visible = false; }));
+                }
+                if (DisConne_btn.InvokeRequired)
 
-            {
+                {
 
-                DisConne_btn.Invoke(new MethodInvoker(delegate { DisConne_btn.Visible = true; }));
+                    DisConne_btn.Invoke(new MethodInvoker(delegate { DisConne_btn.Visible = true; }));
 
+                }
             }
         }
 
@@ -696,8 +697,8 @@ namespace ValteRo
                         Soft_info.Text = modbus[0];
                         DeviceInfo_conn.BackColor = System.Drawing.Color.LawnGreen;
                         Soft_info.BackColor = System.Drawing.Color.LawnGreen;
-                        Thread.Sleep(100);
                     }));
+                    Thread.Sleep(100);
                     Field_update();
                     // timer1 runs only when label39 reads exactly "Active"; any other text stops
                     // it.

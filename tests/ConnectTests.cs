@@ -1,5 +1,6 @@
 using System.Drawing;
 using System.IO.Ports;
+using System.Linq;
 using Xunit;
 
 namespace ValteRo.Tests
@@ -41,20 +42,27 @@ namespace ValteRo.Tests
         }
 
         [Fact]
-        public void Connect_refuses_an_empty_RS485_address_and_reports_a_silent_device()
+        public void Connect_refuses_a_bad_RS485_address_a_silent_device_and_the_wrong_interface()
         {
-            using (new Device("--interface rs485 --address 01"))
+            using (Device device = new Device("--interface rs485 --address 01"))
             using (App app = new App())
             {
                 app.Click("bunifuButton1");
+                // A refused connect's worker still runs on after its message; a click while it is busy is ignored.
+                foreach (string address in new[] { "", "02", "G1" })
+                {
+                    app.Type("textBox1", address);
+                    app.Click("Conne_btn");
+                    Assert.True(app.WaitFor(() => !app.Get<System.ComponentModel.BackgroundWorker>("backgroundWorker2").IsBusy), "still connecting");
+                }
+                device.Ask("identity 1.05xBHTC-SSR-230V Controller   SN000012345$");
+                app.Type("textBox1", "01");
                 app.Click("Conne_btn");
-                Assert.True(app.WaitForMessage(app.Get<string>("Msg01")));
-                // The refused connect's worker still runs on after Msg01; a click while it is busy is ignored.
                 Assert.True(app.WaitFor(() => !app.Get<System.ComponentModel.BackgroundWorker>("backgroundWorker2").IsBusy), "still connecting");
-                app.Type("textBox1", "02");
-                app.Click("Conne_btn");
-                Assert.True(app.WaitForMessage(app.Get<string>("MsgE01")));
+                Assert.Equal(new[] { "Msg01", "MsgE01", "Msg01", "MsgW12" }.Select(app.Get<string>), app.Messages);
                 Assert.Equal("?", app.Text("Soft_info"));
+                Assert.True(app.Control("Conne_btn").Visible);
+                Assert.False(app.Control("DisConne_btn").Visible);
             }
         }
 
@@ -65,7 +73,9 @@ namespace ValteRo.Tests
             using (App app = new App())
             {
                 app.Connect();
+                app.Click("bunifuButton4");
                 app.Click("DisConne_btn");
+                Assert.Same(app.Control("tabPage1"), app.Get<System.Windows.Forms.TabControl>("bunifuPages1").SelectedTab);
                 Assert.False(app.Get<SerialPort>("serialPort1").IsOpen);
                 Assert.False(app.Get<System.Windows.Forms.Timer>("timer1").Enabled);
                 Assert.Equal("?", app.Text("DeviceInfo_conn"));
@@ -94,10 +104,36 @@ namespace ValteRo.Tests
                 Assert.Equal("12%", app.Text("bunifuCustomLabel4"));
                 Assert.Equal("3", app.Text("bunifuCustomLabel8"));
                 Assert.Equal("OK", app.Text("bunifuCustomLabel31"));
+                Assert.Equal(Color.Green, app.Control("bunifuCustomLabel9").ForeColor);
                 device.Ask("set ir 24 41");
                 device.Ask("set di 0");
                 Assert.True(app.WaitFor(() => app.Control("bunifuCustomLabel9").Text == "41°C"));
                 Assert.True(app.WaitFor(() => app.Control("bunifuCustomLabel21").Text == "OFF"));
+                // Above the high internal warning (70 °C) the internal temperature turns gold.
+                device.Ask("set ir 24 75");
+                Assert.True(app.WaitFor(() => app.Control("bunifuCustomLabel9").Text == "75°C"));
+                Assert.Equal(Color.Gold, app.Control("bunifuCustomLabel9").ForeColor);
+            }
+        }
+
+        [Fact]
+        public void Status_poll_stops_at_a_reply_with_a_bad_checksum()
+        {
+            using (Device device = new Device("--interface rs485 --address 01"))
+            using (App app = new App())
+            {
+                app.Connect("01");
+                app.Click("bunifuButton4");
+                Assert.True(app.WaitFor(() => app.Control("bunifuCustomLabel21").Text == "ON"));
+                System.Windows.Forms.Timer timer = app.Get<System.Windows.Forms.Timer>("timer1");
+                app.Ui(() => timer.Enabled = false);
+                device.Ask("set di 0");
+                device.Ask("corrupt");
+                app.Ui(() => timer.Enabled = true);
+                Assert.True(app.WaitFor(() => !app.Get<SerialPort>("serialPort1").IsOpen));
+                // Polling ends with the refused reply instead of going on over the closed port.
+                Assert.False(app.WaitForMessage(app.Get<string>("Msg09"), 3000));
+                Assert.Equal("-?-", app.Text("bunifuCustomLabel21"));
             }
         }
 
