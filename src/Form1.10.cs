@@ -404,12 +404,17 @@ namespace ValteRo
             {
                 Soft_info.Text                          = rm.GetString("DeviceInfo_connection1", ci);
             }
+            if (Upgrade_HWRev)
+            {
+                updted_DeviceInfo.Text                  = rm.GetString("DeviceInfo_connection1", ci);
+            }
 
             label32.Text                        = rm.GetString("SubHead_FWU", ci);
             Browsee_btn.Text                    = rm.GetString("Butt_Browse", ci);
             Updatee_btn.Text                    = rm.GetString("Butt_Update", ci);
             label11.Text                        = rm.GetString("SubHead_UpDev", ci);
             label53.Text                        = rm.GetString("SubHead_UpFW", ci);
+            label10.Text                        = rm.GetString("Head_Param", ci);
             ReadParam_btn.Text                  = rm.GetString("Butt_ReadParam", ci);
             WriteParam_btn.Text                 = rm.GetString("Butt_WriteParam", ci);
             label43.Text                        = rm.GetString("SubHead_SetpntTemp", ci);
@@ -915,12 +920,12 @@ namespace ValteRo
                 }
                 catch (Exception)
                 {
+                    System.Windows.Forms.MessageBox.Show(MsgE10);
                 }
 
                 // Runs whether the write succeeded, failed or threw, so the parameter view is
                 // reloaded from the device after every attempt.
                 Read_Param();
-                    System.Windows.Forms.MessageBox.Show(MsgE10);
             }
         }
 
@@ -987,12 +992,12 @@ namespace ValteRo
                 }
                 catch (Exception)
                 {
+                    System.Windows.Forms.MessageBox.Show(MsgE10);
                 }
 
                 // Runs after every attempt, including one whose write threw, so the shown
                 // parameters always come back from the device.
                 Read_Param();
-                    System.Windows.Forms.MessageBox.Show(MsgE10);
             }
         }
     }

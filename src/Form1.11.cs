@@ -151,7 +151,8 @@ namespace ValteRo
         }
 
         /// Copy all the data of flash existing in the hex file to target program.
-        private void read_to_Program()
+        /// Returns false, having shown MsgW11, when a record reaches beyond the flash.
+        private bool read_to_Program()
         {
             int i, k;
             uint intended_target = 0;
@@ -182,6 +183,7 @@ namespace ValteRo
                         {
                             MessageBox.Show(MsgW11);
                         }));
+                        return false;
                     }
 
                     for (k = 0; k < ihex.reclen; k++)
@@ -202,7 +204,7 @@ namespace ValteRo
                     break;
                 }
             }
-
+            return true;
         }
 
         /// Converts the information contained in a string in typical .hex format containing a single address programming information
@@ -262,14 +264,13 @@ namespace ValteRo
             for (int i = 0; i < 0x5000; i++) { write_buffer[i] = (byte)0x27; }
 
             init();
-            status_of_progress = true;
+            // A file with a record beyond the flash stops here, before the device is touched.
+            status_of_progress = read_to_Program();  //read hex file, parse and write the data to write_buffer
             if (status_of_progress == true)
             {
                 status_of_progress = false;
                 // The helpers share these field counters, so each is reset before the next step.
                 // Reordering the steps means moving the resets with them.
-                i = 0; j = 0; m = 0; k = 0;
-                read_to_Program();  //read hex file, parse and write the data to write_buffer
                 i = 0; j = 0; m = 0; k = 0;
                 descram_data();     //descramble the hex data
 

@@ -583,9 +583,9 @@ namespace ValteRo
 		private string UnitOverTemperatureCounter = " 00 00";
 
 		/// <summary>
-		/// 65535 bytes is the largest size a 16-bit address can cover.
+		/// The upgrade writes and verifies 0x4000 bytes, so a record may reach no further.
 		/// </summary>
-		private uint MAX_FLASHSIZE_BYTES = 65535u;
+		private uint MAX_FLASHSIZE_BYTES = 0x4000u;
 
 		private int d_tap_count = 3;
 

@@ -93,6 +93,28 @@ namespace ValteRo.Tests
         }
 
         [Fact]
+        public void Upgrade_refuses_a_file_with_a_record_beyond_the_flash_before_touching_the_device()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "valtero-test-" + Guid.NewGuid().ToString("N") + ".hex");
+            File.WriteAllLines(file, File.ReadAllLines(HexFile).Take(4).Concat(new[] { ":0440000001020304B2", ":00000001FF" }));
+            using (Device device = new Device("--interface onewire"))
+            using (App app = new App())
+            {
+                app.Connect();
+                app.Click("bunifuButton2");
+                app.FileAnswer = file;
+                app.Click("Browsee_btn");
+                app.Click("Updatee_btn");
+                Assert.True(app.WaitFor(() => !app.Get<BackgroundWorker>("backgroundWorker1").IsBusy), "upgrade still running");
+                Assert.True(app.WaitForMessage(app.Get<string>("MsgE02")), string.Join(" | ", app.Messages));
+                Assert.Equal(new[] { "MsgW11", "MsgE02" }.Select(app.Get<string>).OrderBy(text => text), app.Messages.OrderBy(text => text));
+                Assert.Equal("app", device.Ask("mode"));
+                Assert.True(app.Control("tabPage1").Enabled);
+            }
+            File.Delete(file);
+        }
+
+        [Fact]
         public void Close_and_resets_are_refused_while_the_upgrade_runs()
         {
             using (Device device = new Device("--interface onewire"))

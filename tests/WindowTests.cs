@@ -21,6 +21,7 @@ namespace ValteRo.Tests
                     app.Click("bunifuImageButton7");
                     Assert.Equal(German.GetString("Head_Soft_Info"), app.Text("label35"));
                     Assert.Equal(German.GetString("Butt_ReadParam"), app.Text("ReadParam_btn"));
+                    Assert.Equal(German.GetString("Head_Param"), app.Text("label10"));
                     Assert.Equal(German.GetString("MsgW01"), app.Get<string>("MsgW01"));
                 }
                 using (App app = new App())
