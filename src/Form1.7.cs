@@ -490,7 +490,6 @@ namespace ValteRo
         {
             bool Return = false;
             byte[] func = new byte[8];
-            Int16[] Return_Value = new Int16[16];
 
             UInt16[] rcvBufDec = new UInt16[10];
             short[] ComDevice_Rx = new short[100];

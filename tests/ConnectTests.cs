@@ -47,18 +47,16 @@ namespace ValteRo.Tests
             using (Device device = new Device("--interface rs485 --address 01"))
             using (App app = new App())
             {
+                // Address 01 answers, but with the wrong-interface marker in its identity.
+                device.Ask("identity 1.05xBHTC-SSR-230V Controller   SN000012345$");
                 app.Click("bunifuButton1");
                 // A refused connect's worker still runs on after its message; a click while it is busy is ignored.
-                foreach (string address in new[] { "", "02", "G1" })
+                foreach (string address in new[] { "", "02", "G1", "01" })
                 {
                     app.Type("textBox1", address);
                     app.Click("Conne_btn");
                     Assert.True(app.WaitFor(() => !app.Get<System.ComponentModel.BackgroundWorker>("backgroundWorker2").IsBusy), "still connecting");
                 }
-                device.Ask("identity 1.05xBHTC-SSR-230V Controller   SN000012345$");
-                app.Type("textBox1", "01");
-                app.Click("Conne_btn");
-                Assert.True(app.WaitFor(() => !app.Get<System.ComponentModel.BackgroundWorker>("backgroundWorker2").IsBusy), "still connecting");
                 Assert.Equal(new[] { "Msg01", "MsgE01", "Msg01", "MsgW12" }.Select(app.Get<string>), app.Messages);
                 Assert.Equal("?", app.Text("Soft_info"));
                 Assert.True(app.Control("Conne_btn").Visible);

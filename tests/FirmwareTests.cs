@@ -31,12 +31,12 @@ namespace ValteRo.Tests
             }
         }
 
-        private static void Upgrade(App app)
+        private static void Upgrade(App app, string file)
         {
             app.Click("bunifuButton2");
-            app.FileAnswer = HexFile;
+            app.FileAnswer = file;
             app.Click("Browsee_btn");
-            Assert.Equal(HexFile, app.Text("browse_txt"));
+            Assert.Equal(file, app.Text("browse_txt"));
             app.Click("Updatee_btn");
         }
 
@@ -60,7 +60,7 @@ namespace ValteRo.Tests
             using (App app = new App())
             {
                 app.Connect();
-                Upgrade(app);
+                Upgrade(app, HexFile);
                 AssertUpgraded(app, device);
             }
         }
@@ -72,7 +72,7 @@ namespace ValteRo.Tests
             using (App app = new App())
             {
                 app.Connect("01");
-                Upgrade(app);
+                Upgrade(app, HexFile);
                 AssertUpgraded(app, device);
             }
         }
@@ -87,7 +87,7 @@ namespace ValteRo.Tests
                 app.Click("Conne_btn");
                 Assert.True(app.WaitFor(() => app.Control("Soft_info").Text == "No applictaion firmware Present"));
                 Assert.True(app.WaitFor(() => app.Control("Browsee_btn").Enabled));
-                Upgrade(app);
+                Upgrade(app, HexFile);
                 AssertUpgraded(app, device);
             }
         }
@@ -101,10 +101,7 @@ namespace ValteRo.Tests
             using (App app = new App())
             {
                 app.Connect();
-                app.Click("bunifuButton2");
-                app.FileAnswer = file;
-                app.Click("Browsee_btn");
-                app.Click("Updatee_btn");
+                Upgrade(app, file);
                 Assert.True(app.WaitFor(() => !app.Get<BackgroundWorker>("backgroundWorker1").IsBusy), "upgrade still running");
                 Assert.True(app.WaitForMessage(app.Get<string>("MsgE02")), string.Join(" | ", app.Messages));
                 Assert.Equal(new[] { "MsgW11", "MsgE02" }.Select(app.Get<string>).OrderBy(text => text), app.Messages.OrderBy(text => text));
@@ -121,7 +118,7 @@ namespace ValteRo.Tests
             using (App app = new App())
             {
                 app.Connect();
-                Upgrade(app);
+                Upgrade(app, HexFile);
                 Assert.True(app.WaitFor(() => app.Get<BunifuCircleProgressbar>("bunifuCircleProgressbar2").Value > 0));
                 // The paused stand-in holds the upgrade in a read (5 s timeout) while the refusals are answered.
                 Assert.Equal("ok", device.Ask("pause"));
