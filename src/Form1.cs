@@ -585,7 +585,7 @@ namespace ValteRo
 		/// <summary>
 		/// The upgrade writes and verifies 0x4000 bytes, so a record may reach no further.
 		/// </summary>
-		private uint MAX_FLASHSIZE_BYTES = 0x4000u;
+		private uint MAX_FLASHSIZE_BYTES = 0x4000;
 
 		private int d_tap_count = 3;
 
@@ -617,7 +617,7 @@ namespace ValteRo
 
 		private int errorcount;
 
-		private Form1.ihexrec ihex;
+		private ihexrec ihex;
 
 		private bool ButtonwasClicked;
 
@@ -967,7 +967,7 @@ namespace ValteRo
 		}
 
 		/// <summary>
-		/// Closing is refused while backgroundWorker1 runs. base.Close() does not end this method,
+		/// Closing is refused while backgroundWorker1 runs. Close() does not end this method,
 		/// so when the port is open it is still closed after the form.
 		/// </summary>
 		private void bunifuImageButton2_Click(object sender, EventArgs e)
@@ -979,10 +979,10 @@ namespace ValteRo
 			}
 			if (!this.serialPort1.IsOpen)
 			{
-				base.Close();
+				this.Close();
 				return;
 			}
-			base.Close();
+			this.Close();
 			this.serialPort1.Close();
 		}
 
@@ -993,13 +993,13 @@ namespace ValteRo
 		/// </summary>
 		private void web_page()
 		{
-			if (Form1.De)
+			if (De)
 			{
 				this.BDM_lan = "DE";
 				this.url1 = "https://www.brivenor.example/application-modules/devicemanager/news.php?version=123&language=DE";
 				this.url2 = this.url1.Replace("123", this.BDM_version).Replace("DE", this.BDM_lan);
 			}
-			else if (Form1.En)
+			else if (En)
 			{
 				this.BDM_lan = "En";
 				this.url1 = "https://www.brivenor.example/application-modules/devicemanager/news.php?version=123&language=EN";
@@ -1023,8 +1023,8 @@ namespace ValteRo
 		private void Form1_Load(object sender, EventArgs e)
 		{
 			this.DisConne_btn.Visible = false;
-			int num = 0;
-			string[] array = new string[10];
+			int found = 0;
+			string[] captions = new string[10];
 			// Both panels are first put in their inactive state. init_license below may then
 			// re-enable them.
 			this.If_Inactive();
@@ -1032,16 +1032,16 @@ namespace ValteRo
 			this.BDM_version = "1.00.00";
 			this.BDM_lan = Settings.Default.BDMLan;
 			// The saved setting is compared with "DE" and "En" exactly, so "EN" matches neither.
-			// Any other value leaves Form1.De and Form1.En as they were.
+			// Any other value leaves De and En as they were.
 			if (this.BDM_lan == "DE")
 			{
-				Form1.De = true;
-				Form1.En = false;
+				De = true;
+				En = false;
 			}
 			else if (this.BDM_lan == "En")
 			{
-				Form1.De = false;
-				Form1.En = true;
+				De = false;
+				En = true;
 			}
 			this.label36.Font = new System.Drawing.Font("Arial", 14f, FontStyle.Bold);
 			this.label36.Text = "Brivenor Device Manager Version - " + this.BDM_version;
@@ -1060,18 +1060,18 @@ namespace ValteRo
 			this.label19.Text = "°C";
 			this.timer1.Enabled = false;
 			// Text is localised only when the setting and the static flag agree.
-			if (this.BDM_lan == "DE" && Form1.De)
+			if (this.BDM_lan == "DE" && De)
 			{
 				this.German();
 			}
-			else if (this.BDM_lan == "En" && Form1.En)
+			else if (this.BDM_lan == "En" && En)
 			{
 				this.English();
 			}
 			this.web_page();
 			try
 			{
-				string[] portNames = System.IO.Ports.SerialPort.GetPortNames();
+				string[] portNames = SerialPort.GetPortNames();
 				// A second instance exits here, before any port is touched.
 				if (this.pname.Length > 1)
 				{
@@ -1088,36 +1088,35 @@ namespace ValteRo
 					// WMI supplies friendly captions such as "... (COM3)", which GetPortNames does
 					// not return. Each port name is paired with the first caption containing it,
 					// or null when none does.
-					using (ManagementObjectSearcher managementObjectSearcher = new ManagementObjectSearcher("SELECT * FROM Win32_PnPEntity WHERE Caption like '%(COM%'"))
+					using (ManagementObjectSearcher searcher = new ManagementObjectSearcher("SELECT * FROM Win32_PnPEntity WHERE Caption like '%(COM%'"))
 					{
-						IEnumerable<string> ports = Enumerable.Select<ManagementBaseObject, string>(Enumerable.ToList<ManagementBaseObject>(Enumerable.Cast<ManagementBaseObject>(managementObjectSearcher.Get())), (ManagementBaseObject p) => p["Caption"].ToString());
-						List<string> list = Enumerable.ToList<string>(Enumerable.Select<string, string>(portNames, (string n) => Enumerable.FirstOrDefault<string>(ports, (string s) => s.Contains(n))));
+						IEnumerable<string> ports = searcher.Get().Cast<ManagementBaseObject>().ToList().Select(p => p["Caption"].ToString());
+						List<string> portCaptions = portNames.Select(n => ports.FirstOrDefault(s => s.Contains(n))).ToList();
 						for (int i = 0; i < portNames.Length; i++)
 						{
-							// Only captions containing the vendor string are kept. array and PO
+							// Only captions containing the vendor string are kept. captions and PO
 							// hold ten entries, so an eleventh match throws, and the catch below
 							// reports MsgW09.
-							if (list[i] != null && list[i].Contains("Brivenor"))
+							if (portCaptions[i] != null && portCaptions[i].Contains("Brivenor"))
 							{
-								array[num] = list[i];
-								num++;
+								captions[found] = portCaptions[i];
+								found++;
 							}
 						}
-						for (int j = 0; j < num; j++)
+						for (int j = 0; j < found; j++)
 						{
-							this.PO[j] = array[j];
+							this.PO[j] = captions[j];
 							this.comboBox1.Items.Add(this.PO[j]);
 						}
 					}
 					// PO[0] is read before Get_COM_Port, which rewrites PO in place. The combo box
 					// therefore shows the full caption while CP_Name gets the bare "COMn". When
-					// nothing matched, this text is null.
-					string text = null;
-					text = this.PO[0];
+					// nothing matched, firstCaption is null.
+					string firstCaption = this.PO[0];
 					// CP_Name becomes the same array object as PO, not a copy.
-					this.CP_Name = this.Get_COM_Port(this.PO, num);
-					this.comboBox1.Text = text;
-					num = 0;
+					this.CP_Name = this.Get_COM_Port(this.PO, found);
+					this.comboBox1.Text = firstCaption;
+					found = 0;
 					// Polling runs only when the status licence label reads "Active". Any other
 					// text leaves timer1 off.
 					if (this.label39.Text == "Active")
@@ -1151,9 +1150,9 @@ namespace ValteRo
 			{
 				if (PO[i].Contains("COM"))
 				{
-					int num = PO[i].IndexOf("(") + 1;
-					int num2 = PO[i].IndexOf(")");
-					PO[i] = PO[i].Substring(num, num2 - num);
+					int start = PO[i].IndexOf("(") + 1;
+					int end = PO[i].IndexOf(")");
+					PO[i] = PO[i].Substring(start, end - start);
 				}
 			}
 			return PO;
