@@ -13,11 +13,11 @@ namespace ValteRo {
         /// </summary>
         private void S_High_Warning_Process_Temp() {
             if (serialPort1.IsOpen) {
-                string text = "";
-                byte[] array = new byte[8];
-                ushort[] array2 = new ushort[10];
-                ushort[] array3 = new ushort[10];
-                int num = 0;
+                string Value = "";
+                byte[] message = new byte[8];
+                ushort[] response_buffer = new ushort[10];
+                ushort[] response_buffer_EE = new ushort[10];
+                int j = 0;
 
                 if (string.IsNullOrEmpty(textBox1.Text) && textBox1.Enabled) {
                     MessageBox.Show(Msg01);
@@ -40,7 +40,7 @@ namespace ValteRo {
 
                         // These bounds keep the value inside Int16 so Convert.ToInt16 below cannot
                         // overflow. -32768 itself is rejected.
-                        if (checkval < 32768L && checkval > -32768L) {
+                        if (checkval < 32768 && checkval > -32768) {
                             HighWarPro_txt.Invoke((Action)delegate {
                                 setpoint = Convert.ToInt16(HighWarPro_txt.Text);
                             });
@@ -48,21 +48,21 @@ namespace ValteRo {
                             // Int16 hex output is its 16-bit two's complement, so negative values
                             // already have four digits (-2 gives "FFFE"). Positive values are
                             // zero-padded: 300 gives "12C", then "012C", sent as " 01 2C".
-                            string text2 = setpoint.ToString("X");
-                            if (text2.Length == 3) {
-                                text2 = "0" + text2;
-                            } else if (text2.Length == 2) {
-                                text2 = "00" + text2;
-                            } else if (text2.Length == 1) {
-                                text2 = "000" + text2;
+                            string hexValue = setpoint.ToString("X");
+                            if (hexValue.Length == 3) {
+                                hexValue = "0" + hexValue;
+                            } else if (hexValue.Length == 2) {
+                                hexValue = "00" + hexValue;
+                            } else if (hexValue.Length == 1) {
+                                hexValue = "000" + hexValue;
                             }
 
-                            string str = text2.Substring(0, 2);
-                            string str2 = text2.Substring(2);
-                            str2 = " " + str2;
-                            text = " " + str + str2;
+                            string HighWarPro1 = hexValue.Substring(0, 2);
+                            string HighWarPro2 = hexValue.Substring(2);
+                            HighWarPro2 = " " + HighWarPro2;
+                            Value = " " + HighWarPro1 + HighWarPro2;
                             // Function 06 writes a single register at address 00 07.
-                            array = Build_MODBUS_Frame(" 06", " 00 07", text);
+                            message = Build_MODBUS_Frame(FC06, " 00 07", Value);
 
                             try {
                                 BeginInvoke((MethodInvoker)delegate {
@@ -76,19 +76,19 @@ namespace ValteRo {
                                 // Each ReadByte waits up to 3 s. A TimeoutException lands in the
                                 // catch and counts as an error.
                                 serialPort1.ReadTimeout = 3000;
-                                serialPort1.Write(array, 0, 8);
+                                serialPort1.Write(message, 0, 8);
 
                                 if (OW_flag == 1u) {
                                     // Received bytes are dropped up to and including the first one
                                     // equal to the sent frame's last byte. The next eight bytes
                                     // are then taken as the reply. If that byte never comes, the
                                     // read timeout ends the loop with an exception.
-                                    while ((ushort)serialPort1.ReadByte() != array[7]) {
+                                    while ((ushort)serialPort1.ReadByte() != message[7]) {
                                     }
                                 }
 
-                                for (num = 0; num < 8; num++) {
-                                    array2[num] = (ushort)serialPort1.ReadByte();
+                                for (j = 0; j < 8; j++) {
+                                    response_buffer[j] = (ushort)serialPort1.ReadByte();
                                 }
 
                                 serialPort1.DiscardOutBuffer();
@@ -97,23 +97,23 @@ namespace ValteRo {
 
                                 // Function 03 reads one register at the same address to verify the
                                 // write.
-                                array = Build_MODBUS_Frame(" 03", " 00 07", " 00 01");
-                                serialPort1.Write(array, 0, 8);
+                                message = Build_MODBUS_Frame(FC03, " 00 07", " 00 01");
+                                serialPort1.Write(message, 0, 8);
 
                                 if (OW_flag == 1u) {
-                                    while ((ushort)serialPort1.ReadByte() != array[7]) {
+                                    while ((ushort)serialPort1.ReadByte() != message[7]) {
                                     }
                                 }
 
-                                for (num = 0; num < 7; num++) {
-                                    array3[num] = (ushort)serialPort1.ReadByte();
+                                for (j = 0; j < 7; j++) {
+                                    response_buffer_EE[j] = (ushort)serialPort1.ReadByte();
                                 }
 
                                 // The write reply echoes the request, so bytes 4 and 5 hold the
                                 // value written. The read reply is id, function and byte count,
                                 // then the value at bytes 3 and 4. A mismatch counts as one
                                 // failure, with no retry.
-                                if (array2[4] != array3[3] || array2[5] != array3[4]) {
+                                if (response_buffer[4] != response_buffer_EE[3] || response_buffer[5] != response_buffer_EE[4]) {
                                     errorcount++;
                                 }
                             } catch {
@@ -151,11 +151,11 @@ namespace ValteRo {
         /// </summary>
         private void S_Low_Warning_Process_Temp() {
             if (serialPort1.IsOpen) {
-                string text = "";
-                byte[] array = new byte[8];
-                ushort[] array2 = new ushort[10];
-                ushort[] array3 = new ushort[10];
-                int num = 0;
+                string Value = "";
+                byte[] message = new byte[8];
+                ushort[] response_buffer = new ushort[10];
+                ushort[] response_buffer_EE = new ushort[10];
+                int j = 0;
 
                 if (string.IsNullOrEmpty(textBox1.Text) && textBox1.Enabled) {
                     MessageBox.Show(Msg01);
@@ -172,25 +172,25 @@ namespace ValteRo {
                             checkval = long.TryParse(LowWarPro_txt.Text, out long value) ? value : long.MaxValue;
                         });
 
-                        if (checkval < 32768L && checkval > -32768L) {
+                        if (checkval < 32768 && checkval > -32768) {
                             LowWarPro_txt.Invoke((Action)delegate {
                                 setpoint = Convert.ToInt16(LowWarPro_txt.Text);
                             });
 
-                            string text2 = setpoint.ToString("X");
-                            if (text2.Length == 3) {
-                                text2 = "0" + text2;
-                            } else if (text2.Length == 2) {
-                                text2 = "00" + text2;
-                            } else if (text2.Length == 1) {
-                                text2 = "000" + text2;
+                            string hexValue = setpoint.ToString("X");
+                            if (hexValue.Length == 3) {
+                                hexValue = "0" + hexValue;
+                            } else if (hexValue.Length == 2) {
+                                hexValue = "00" + hexValue;
+                            } else if (hexValue.Length == 1) {
+                                hexValue = "000" + hexValue;
                             }
 
-                            string str = text2.Substring(0, 2);
-                            string str2 = text2.Substring(2);
-                            str2 = " " + str2;
-                            text = " " + str + str2;
-                            array = Build_MODBUS_Frame(" 06", " 00 08", text);
+                            string LowWarPro1 = hexValue.Substring(0, 2);
+                            string LowWarPro2 = hexValue.Substring(2);
+                            LowWarPro2 = " " + LowWarPro2;
+                            Value = " " + LowWarPro1 + LowWarPro2;
+                            message = Build_MODBUS_Frame(FC06, " 00 08", Value);
 
                             try {
                                 BeginInvoke((MethodInvoker)delegate {
@@ -200,36 +200,36 @@ namespace ValteRo {
                                 serialPort1.DiscardOutBuffer();
                                 serialPort1.DiscardInBuffer();
                                 serialPort1.ReadTimeout = 3000;
-                                serialPort1.Write(array, 0, 8);
+                                serialPort1.Write(message, 0, 8);
 
                                 if (OW_flag == 1u) {
-                                    while ((ushort)serialPort1.ReadByte() != array[7]) {
+                                    while ((ushort)serialPort1.ReadByte() != message[7]) {
                                     }
                                 }
 
-                                for (num = 0; num < 8; num++) {
-                                    array2[num] = (ushort)serialPort1.ReadByte();
+                                for (j = 0; j < 8; j++) {
+                                    response_buffer[j] = (ushort)serialPort1.ReadByte();
                                 }
 
                                 serialPort1.DiscardOutBuffer();
                                 serialPort1.DiscardInBuffer();
                                 Thread.Sleep(100);
 
-                                array = Build_MODBUS_Frame(" 03", " 00 08", " 00 01");
-                                serialPort1.Write(array, 0, 8);
+                                message = Build_MODBUS_Frame(FC03, " 00 08", " 00 01");
+                                serialPort1.Write(message, 0, 8);
 
                                 if (OW_flag == 1u) {
-                                    while ((ushort)serialPort1.ReadByte() != array[7]) {
+                                    while ((ushort)serialPort1.ReadByte() != message[7]) {
                                     }
                                 }
 
-                                for (num = 0; num < 7; num++) {
-                                    array3[num] = (ushort)serialPort1.ReadByte();
+                                for (j = 0; j < 7; j++) {
+                                    response_buffer_EE[j] = (ushort)serialPort1.ReadByte();
                                 }
 
                                 // Same byte positions as the high setpoint check: echoed value at
                                 // 4 and 5, read value at 3 and 4.
-                                if (array2[4] != array3[3] || array2[5] != array3[4]) {
+                                if (response_buffer[4] != response_buffer_EE[3] || response_buffer[5] != response_buffer_EE[4]) {
                                     errorcount++;
                                 }
                             } catch {

@@ -681,22 +681,22 @@ namespace ValteRo
                     // Int16 hex gives the two's complement in 1 to 4 digits. It is padded to 4 and
                     // split into " HH LL" for Build_MODBUS_Frame. Example: 250 -> "FA" -> "00FA"
                     // -> " 00 FA"; -10 -> "FFF6" -> " FF F6".
-                    string str3 = setpoint.ToString("X");
-                    if (str3.Length == 3)
+                    string hexValue = setpoint.ToString("X");
+                    if (hexValue.Length == 3)
                     {
-                        str3 = "0" + str3;
+                        hexValue = "0" + hexValue;
                     }
-                    else if (str3.Length == 2)
+                    else if (hexValue.Length == 2)
                     {
-                        str3 = "00" + str3;
+                        hexValue = "00" + hexValue;
                     }
-                    else if (str3.Length == 1)
+                    else if (hexValue.Length == 1)
                     {
-                        str3 = "000" + str3;
+                        hexValue = "000" + hexValue;
                     }
 
-                    string setpoint1 = str3.Substring(0, 2);
-                    string setpoint2 = str3.Substring(2);
+                    string setpoint1 = hexValue.Substring(0, 2);
+                    string setpoint2 = hexValue.Substring(2);
                     setpoint2 = " " + setpoint2;
                     Value = " " + setpoint1 + setpoint2;
 
@@ -824,23 +824,23 @@ namespace ValteRo
                 if ((checkval < 32768) && (checkval > -32768))
                 {
                     Hyste_txt.Invoke((MethodInvoker)(() => { setpoint = Convert.ToInt16(Hyste_txt.Text); }));
-                    string str3 = setpoint.ToString("X");
+                    string hexValue = setpoint.ToString("X");
 
-                    if (str3.Length == 3)
+                    if (hexValue.Length == 3)
                     {
-                        str3 = "0" + str3;
+                        hexValue = "0" + hexValue;
                     }
-                    else if (str3.Length == 2)
+                    else if (hexValue.Length == 2)
                     {
-                        str3 = "00" + str3;
+                        hexValue = "00" + hexValue;
                     }
-                    else if (str3.Length == 1)
+                    else if (hexValue.Length == 1)
                     {
-                        str3 = "000" + str3;
+                        hexValue = "000" + hexValue;
                     }
 
-                    string Hysteresis1 = str3.Substring(0, 2);
-                    string Hysteresis2 = str3.Substring(2);
+                    string Hysteresis1 = hexValue.Substring(0, 2);
+                    string Hysteresis2 = hexValue.Substring(2);
                     Hysteresis2 = " " + Hysteresis2;
                     Value = " " + Hysteresis1 + Hysteresis2;
 
@@ -946,22 +946,22 @@ namespace ValteRo
                 if ((checkval < 32768) && (checkval > -32768))
                 {
                     highWar_txt.Invoke((MethodInvoker)(() => { setpoint = Convert.ToInt16(highWar_txt.Text); }));
-                    string str3 = setpoint.ToString("X");
-                    if (str3.Length == 3)
+                    string hexValue = setpoint.ToString("X");
+                    if (hexValue.Length == 3)
                     {
-                        str3 = "0" + str3;
+                        hexValue = "0" + hexValue;
                     }
-                    else if (str3.Length == 2)
+                    else if (hexValue.Length == 2)
                     {
-                        str3 = "00" + str3;
+                        hexValue = "00" + hexValue;
                     }
-                    else if (str3.Length == 1)
+                    else if (hexValue.Length == 1)
                     {
-                        str3 = "000" + str3;
+                        hexValue = "000" + hexValue;
                     }
 
-                    string RTD1 = str3.Substring(0, 2);
-                    string RTD2 = str3.Substring(2);
+                    string RTD1 = hexValue.Substring(0, 2);
+                    string RTD2 = hexValue.Substring(2);
                     RTD2 = " " + RTD2;
                     Value = " " + RTD1 + RTD2;
 
@@ -1060,22 +1060,22 @@ namespace ValteRo
                 if ((checkval < 32768) && (checkval > -32768))
                 {
                     lowWar_txt.Invoke((MethodInvoker)(() => { setpoint = Convert.ToInt16(lowWar_txt.Text); }));
-                    string str3 = setpoint.ToString("X");
-                    if (str3.Length == 3)
+                    string hexValue = setpoint.ToString("X");
+                    if (hexValue.Length == 3)
                     {
-                        str3 = "0" + str3;
+                        hexValue = "0" + hexValue;
                     }
-                    else if (str3.Length == 2)
+                    else if (hexValue.Length == 2)
                     {
-                        str3 = "00" + str3;
+                        hexValue = "00" + hexValue;
                     }
-                    else if (str3.Length == 1)
+                    else if (hexValue.Length == 1)
                     {
-                        str3 = "000" + str3;
+                        hexValue = "000" + hexValue;
                     }
 
-                    string lowWar1 = str3.Substring(0, 2);
-                    string lowWar2 = str3.Substring(2);
+                    string lowWar1 = hexValue.Substring(0, 2);
+                    string lowWar2 = hexValue.Substring(2);
                     lowWar2 = " " + lowWar2;
                     Value = " " + lowWar1 + lowWar2;
 
