@@ -122,14 +122,14 @@ namespace ValteRo
                             secondNibble_1 = "0" + secondNibble_1;
                         }
 
-                        Int16 Actual_Temp_1 = Int16.Parse(firstNibble_1 + secondNibble_1, System.Globalization.NumberStyles.HexNumber);
+                        Int16 setHiWarningIntTemp = Int16.Parse(firstNibble_1 + secondNibble_1, System.Globalization.NumberStyles.HexNumber);
 
                         // Compares the actual temperature with holding register 5. Below it the
                         // label is green, or dark orange when SEDiff is 1; above it the label is
                         // gold. Equal values leave the label as it was after the previous poll.
                         // Any other flag combination, or an FnotC other than 0 or 2, shows a red
                         // "--?--".
-                        if (Actual_Temp < Actual_Temp_1)
+                        if (Actual_Temp < setHiWarningIntTemp)
                         {
                             /**** Green ****/
                             if ((FnotC == 2) && (SECableResToHi == 0) && (SEDiff == 0) && (SELimit == 0))
@@ -162,7 +162,7 @@ namespace ValteRo
                                 bunifuCustomLabel3.Text = "--?--";
                             }
                         }
-                        else if (Actual_Temp > Actual_Temp_1)
+                        else if (Actual_Temp > setHiWarningIntTemp)
                         {
                             /**** Yellow ****/
                             if ((FnotC == 2) && (SECableResToHi == 0) && (SEDiff == 0) && (SELimit == 0))
@@ -260,72 +260,72 @@ namespace ValteRo
                 }
 
                 /*****  Parse Received Data  *****/
-                string AIR_BlowerTemp = Parse_Recieved_Bytes(1, 0, ComDevice_Rx);
-                string RETURN_DC1_Value = Parse_Recieved_Bytes(2, 1, ComDevice_Rx);
-                string AIR_PrSure = Parse_Recieved_Bytes(3, 2, ComDevice_Rx);
-                string SUPPLY_AIRDC2_TEMP = Parse_Recieved_Bytes(4, 3, ComDevice_Rx);
-                string DO_bits = Parse_Recieved_Bytes(5, 4, ComDevice_Rx);
-                string DC1_SetPoint = Parse_Recieved_Bytes(6, 5, ComDevice_Rx);
-                string DC2_SetPoint = Parse_Recieved_Bytes(7, 6, ComDevice_Rx);
-                string AO1_LSB = Parse_Recieved_Bytes(8, 7, ComDevice_Rx);
-                string AO2_LSB = Parse_Recieved_Bytes(9, 8, ComDevice_Rx);
-                string NOT_USED = Parse_Recieved_Bytes(10, 9, ComDevice_Rx);
+                string setTemp = Parse_Recieved_Bytes(1, 0, ComDevice_Rx);
+                string setHysteresis = Parse_Recieved_Bytes(2, 1, ComDevice_Rx);
+                string setLimiterTemp = Parse_Recieved_Bytes(3, 2, ComDevice_Rx);
+                string setLimiterHysteresis = Parse_Recieved_Bytes(4, 3, ComDevice_Rx);
+                string freeHoldingReg = Parse_Recieved_Bytes(5, 4, ComDevice_Rx);
+                string setHiWarningIntTemp = Parse_Recieved_Bytes(6, 5, ComDevice_Rx);
+                string setLoWarningIntTemp = Parse_Recieved_Bytes(7, 6, ComDevice_Rx);
+                string setHiWarningProcessTemp = Parse_Recieved_Bytes(8, 7, ComDevice_Rx);
+                string setLoWarningProcessTemp = Parse_Recieved_Bytes(9, 8, ComDevice_Rx);
+                string minIntTemp = Parse_Recieved_Bytes(10, 9, ComDevice_Rx);
                 /******************************************************************/
-                string HLD_BLOWERHOURS_LOW = Parse_Recieved_Bytes(11, 10, ComDevice_Rx);
-                string HLD_BLOWERHOURS_HIGH = Parse_Recieved_Bytes(12, 11, ComDevice_Rx);
-                string HLD_BLOWERSTARTS_LOW = Parse_Recieved_Bytes(13, 12, ComDevice_Rx);
-                string HLD_BLOWERSTARTS_HIGH = Parse_Recieved_Bytes(14, 13, ComDevice_Rx);
-                string ERREG_LOW = Parse_Recieved_Bytes(15, 14, ComDevice_Rx);
-                string NOT_USED_2 = Parse_Recieved_Bytes(16, 15, ComDevice_Rx);
-                string NOT_USED_3 = Parse_Recieved_Bytes(17, 16, ComDevice_Rx);
-                string NOT_USED_4 = Parse_Recieved_Bytes(18, 17, ComDevice_Rx);
+                string maxIntTemp = Parse_Recieved_Bytes(11, 10, ComDevice_Rx);
+                string minProcessTemp = Parse_Recieved_Bytes(12, 11, ComDevice_Rx);
+                string maxProcessTemp = Parse_Recieved_Bytes(13, 12, ComDevice_Rx);
+                string sensorErrorDiffCounter = Parse_Recieved_Bytes(14, 13, ComDevice_Rx);
+                string unitOverTemperatureCounter = Parse_Recieved_Bytes(15, 14, ComDevice_Rx);
+                string discreteOutputCoil = Parse_Recieved_Bytes(16, 15, ComDevice_Rx);
+                string commentRegister = Parse_Recieved_Bytes(17, 16, ComDevice_Rx);
+                string passwordRegister = Parse_Recieved_Bytes(18, 17, ComDevice_Rx);
 
 
 
 
                 if (FnotC == 2)
                 {
-                    bunifuCustomLabel1.Text = HLD_BLOWERSTARTS_LOW + "°F";
-                    bunifuCustomLabel2.Text = HLD_BLOWERHOURS_HIGH + "°F";
+                    bunifuCustomLabel1.Text = maxProcessTemp + "°F";
+                    bunifuCustomLabel2.Text = minProcessTemp + "°F";
 
                     // When LnC is 4, these two labels show registers 3 and 2 instead of 1 and 0.
                     if (LnC == 4)
                     {
-                        bunifuCustomLabel22.Text = SUPPLY_AIRDC2_TEMP + "°F";
-                        bunifuCustomLabel23.Text = AIR_PrSure + "°F";
+                        bunifuCustomLabel22.Text = setLimiterHysteresis + "°F";
+                        bunifuCustomLabel23.Text = setLimiterTemp + "°F";
                     }
                     else
                     {
-                        bunifuCustomLabel22.Text = RETURN_DC1_Value + "°F";
-                        bunifuCustomLabel23.Text = AIR_BlowerTemp + "°F";
+                        bunifuCustomLabel22.Text = setHysteresis + "°F";
+                        bunifuCustomLabel23.Text = setTemp + "°F";
                     }
 
-                    bunifuCustomLabel37.Text = HLD_BLOWERHOURS_LOW + "°F";
-                    bunifuCustomLabel7.Text = NOT_USED + "°F";
-                    bunifuCustomLabel6.Text = ERREG_LOW;
-                    bunifuCustomLabel32.Text = HLD_BLOWERSTARTS_HIGH;
+                    bunifuCustomLabel37.Text = maxIntTemp + "°F";
+                    bunifuCustomLabel7.Text = minIntTemp + "°F";
+                    bunifuCustomLabel6.Text = unitOverTemperatureCounter;
+                    bunifuCustomLabel32.Text = sensorErrorDiffCounter;
                 }
 
                 else
                 {
-                    bunifuCustomLabel1.Text = HLD_BLOWERSTARTS_LOW + "°C";
-                    bunifuCustomLabel2.Text = HLD_BLOWERHOURS_HIGH + "°C";
+                    bunifuCustomLabel1.Text = maxProcessTemp + "°C";
+                    bunifuCustomLabel2.Text = minProcessTemp + "°C";
 
                     if (LnC == 4)
                     {
-                        bunifuCustomLabel22.Text = SUPPLY_AIRDC2_TEMP + "°C";
-                        bunifuCustomLabel23.Text = AIR_PrSure + "°C";
+                        bunifuCustomLabel22.Text = setLimiterHysteresis + "°C";
+                        bunifuCustomLabel23.Text = setLimiterTemp + "°C";
                     }
                     else
                     {
-                        bunifuCustomLabel22.Text = RETURN_DC1_Value + "°C";
-                        bunifuCustomLabel23.Text = AIR_BlowerTemp + "°C";
+                        bunifuCustomLabel22.Text = setHysteresis + "°C";
+                        bunifuCustomLabel23.Text = setTemp + "°C";
                     }
 
-                    bunifuCustomLabel37.Text = HLD_BLOWERHOURS_LOW + "°C";
-                    bunifuCustomLabel7.Text = NOT_USED + "°C";
-                    bunifuCustomLabel6.Text = ERREG_LOW;
-                    bunifuCustomLabel32.Text = HLD_BLOWERSTARTS_HIGH;
+                    bunifuCustomLabel37.Text = maxIntTemp + "°C";
+                    bunifuCustomLabel7.Text = minIntTemp + "°C";
+                    bunifuCustomLabel6.Text = unitOverTemperatureCounter;
+                    bunifuCustomLabel32.Text = sensorErrorDiffCounter;
                 }
 
                 Return = true;
@@ -483,7 +483,7 @@ namespace ValteRo
         }
         /// <summary>
         /// Reads holding register 5, then Thirty_Three input registers from address 0, and fills
-        /// the air, pressure and filter-life labels. Uses a 7000 ms read timeout instead of 3000
+        /// the temperature, memory, counter and relay-life labels. Uses a 7000 ms read timeout instead of 3000
         /// ms.
         /// </summary>
         private bool device_status_AIR()
@@ -538,7 +538,7 @@ namespace ValteRo
                     secondNibble = "0" + secondNibble;
                 }
 
-                Int16 Actual_Temp = Int16.Parse(firstNibble + secondNibble, System.Globalization.NumberStyles.HexNumber);
+                Int16 setHiWarningIntTemp = Int16.Parse(firstNibble + secondNibble, System.Globalization.NumberStyles.HexNumber);
 
                 /***** Air HLD Reg *****/
                 serialPort1.DiscardOutBuffer();
@@ -573,17 +573,17 @@ namespace ValteRo
                 /***** End remove headers unnecessary data *****/
 
 
-                string AIR_HOURS = Parse_Recieved_Bytes(23, 22, ComDevice_Rx);
-                string AIR_STARTS = Parse_Recieved_Bytes(24, 23, ComDevice_Rx);
-                string Cabinate_Pressure = Parse_Recieved_Bytes(25, 24, ComDevice_Rx);
-                string Bypass_Percentage = Parse_Recieved_Bytes(26, 25, ComDevice_Rx);
-                string Blower_Bus_Temperature = Parse_Recieved_Bytes(27, 26, ComDevice_Rx);
-                string RETURN_AIR_Temperature = Parse_Recieved_Bytes(28, 27, ComDevice_Rx);
-                string Filter_Pressure = Parse_Recieved_Bytes(29, 28, ComDevice_Rx);
-                string Supply_Temperature = Parse_Recieved_Bytes(30, 29, ComDevice_Rx);
-                string outside_Temperature = Parse_Recieved_Bytes(31, 30, ComDevice_Rx);
-                string Barometric_Pressure = Parse_Recieved_Bytes(32, 31, ComDevice_Rx);
-                string Dew_Point = Parse_Recieved_Bytes(33, 32, ComDevice_Rx);
+                string discreteInputCoil = Parse_Recieved_Bytes(23, 22, ComDevice_Rx);
+                string actTemp = Parse_Recieved_Bytes(24, 23, ComDevice_Rx);
+                string intTemp = Parse_Recieved_Bytes(25, 24, ComDevice_Rx);
+                string relayLifeTime = Parse_Recieved_Bytes(26, 25, ComDevice_Rx);
+                string cableResistance = Parse_Recieved_Bytes(27, 26, ComDevice_Rx);
+                string absMinIntTemp = Parse_Recieved_Bytes(28, 27, ComDevice_Rx);
+                string absMaxIntTemp = Parse_Recieved_Bytes(29, 28, ComDevice_Rx);
+                string absMinProcessTemp = Parse_Recieved_Bytes(30, 29, ComDevice_Rx);
+                string absMaxProcessTemp = Parse_Recieved_Bytes(31, 30, ComDevice_Rx);
+                string absUnitOverTemperatureCounter = Parse_Recieved_Bytes(32, 31, ComDevice_Rx);
+                string absWDTresetCounter = Parse_Recieved_Bytes(33, 32, ComDevice_Rx);
 
 
 
@@ -602,36 +602,36 @@ namespace ValteRo
                     bunifuCustomLabel4.ForeColor = System.Drawing.Color.Green;
                 }
 
-                bunifuCustomLabel33.Text = Blower_Bus_Temperature;
+                bunifuCustomLabel33.Text = cableResistance;
 
                 // Register 25 is divided by ten with rounding: 875 gives 88, shown as "88%".
-                LifeTime = Div10Round(Int32.Parse(Bypass_Percentage));
+                LifeTime = Div10Round(Int32.Parse(relayLifeTime));
                 bunifuCustomLabel4.Text = LifeTime + "%";
-                bunifuCustomLabel8.Text = Barometric_Pressure;
-                bunifuCustomLabel34.Text = Dew_Point;
+                bunifuCustomLabel8.Text = absUnitOverTemperatureCounter;
+                bunifuCustomLabel34.Text = absWDTresetCounter;
 
                 /******** Temp. unit as F ********/
                 if (FnotC == 2)
                 {
-                    bunifuCustomLabel9.Text = Cabinate_Pressure + "°F";
-                    bunifuCustomLabel17.Text = Supply_Temperature + "°F";
-                    bunifuCustomLabel16.Text = outside_Temperature + "°F";
-                    bunifuCustomLabel15.Text = RETURN_AIR_Temperature + "°F";
-                    bunifuCustomLabel14.Text = Filter_Pressure + "°F";
+                    bunifuCustomLabel9.Text = intTemp + "°F";
+                    bunifuCustomLabel17.Text = absMinProcessTemp + "°F";
+                    bunifuCustomLabel16.Text = absMaxProcessTemp + "°F";
+                    bunifuCustomLabel15.Text = absMinIntTemp + "°F";
+                    bunifuCustomLabel14.Text = absMaxIntTemp + "°F";
                 }
 
                 /*****************  °C supported *******************/
                 else
                 {
-                    bunifuCustomLabel9.Text = Cabinate_Pressure + "°C";
-                    bunifuCustomLabel17.Text = Supply_Temperature + "°C";
-                    bunifuCustomLabel16.Text = outside_Temperature + "°C";
-                    bunifuCustomLabel15.Text = RETURN_AIR_Temperature + "°C";
-                    bunifuCustomLabel14.Text = Filter_Pressure + "°C";
+                    bunifuCustomLabel9.Text = intTemp + "°C";
+                    bunifuCustomLabel17.Text = absMinProcessTemp + "°C";
+                    bunifuCustomLabel16.Text = absMaxProcessTemp + "°C";
+                    bunifuCustomLabel15.Text = absMinIntTemp + "°C";
+                    bunifuCustomLabel14.Text = absMaxIntTemp + "°C";
                 }
 
                 /***** UOT and sensor threshold colors *****/
-                if (Int16.Parse(Cabinate_Pressure) > Actual_Temp)
+                if (Int16.Parse(intTemp) > setHiWarningIntTemp)
                 {
                     bunifuCustomLabel9.ForeColor = Color.Gold;
                 }
