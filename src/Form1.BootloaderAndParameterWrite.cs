@@ -225,7 +225,7 @@ namespace ValteRo
 
             // Register 0x0010 is the same one Set_MaxProcessTemperature writes; only the value
             // differs (Jump_Boot here, Reset_MinMaxProcessTemp there).
-            Reading_production_frame = Build_MODBUS_Frame(FC06, " 00 10", Jump_Boot);              // create function code - 04 for user action. // BootloadSoft
+            Reading_production_frame = Build_MODBUS_Frame(FC06, AO_CommandRegister, Jump_Boot);              // create function code - 04 for user action. // BootloadSoft
 
             try
             {
@@ -509,7 +509,7 @@ namespace ValteRo
                 int i = 0;
 
                 /*Base code detail reading*/
-                Reading_production_frame = Build_MODBUS_Frame(FC04, " 00 00", " 00 20");        /* Reading the production details*/
+                Reading_production_frame = Build_MODBUS_Frame(FC04, AI_DevVersionString, Thirty_Two);        /* Reading the production details*/
 
                 try
                 {
@@ -1025,7 +1025,7 @@ namespace ValteRo
                         // field itself is changed, so later frames keep the padded form.
                         deviceID = "0" + deviceID;
                     }
-                    Sending_production_frame = Build_MODBUS_Frame(FC06, " 00 10", Reset_MinMaxProcessTemp);
+                    Sending_production_frame = Build_MODBUS_Frame(FC06, AO_CommandRegister, Reset_MinMaxProcessTemp);
                     try
                     {
                         timer1.Enabled = false;
@@ -1099,7 +1099,7 @@ namespace ValteRo
 
                     // An FnotC of 2 picks the Fahrenheit string; any other value sends the Celsius
                     // one.
-                    if (FnotC == 2/*Fahrenheit enabled*/)
+                    if (FnotC == UnitFahrenheitNotCelsius/*Fahrenheit enabled*/)
                     {
                         minimumprocesstemp = MinProcessTempF;
                     }
@@ -1109,7 +1109,7 @@ namespace ValteRo
                     }
 
                     // Register 0x000B; the readback below must use the same address.
-                    Sending_production_frame = Build_MODBUS_Frame(FC06, " 00 0B", minimumprocesstemp);
+                    Sending_production_frame = Build_MODBUS_Frame(FC06, AO_MinProcessTemp, minimumprocesstemp);
 
                     try
                     {
@@ -1136,7 +1136,7 @@ namespace ValteRo
                         // The readback must name the same register as the write (0x000B here) and
                         // ask for exactly one register. Otherwise the byte positions compared
                         // below no longer hold.
-                        Sending_production_frame = Build_MODBUS_Frame(FC03, " 00 0B", " 00 01");                // function code(1) + register address(2) + no. of register(2)
+                        Sending_production_frame = Build_MODBUS_Frame(FC03, AO_MinProcessTemp, One);                // function code(1) + register address(2) + no. of register(2)
 
                         serialPort1.Write(Sending_production_frame, 0, 8);
                         if (OW_flag == onewire_flag.flag_1_wire) { while (serialPort1.ReadByte() != Sending_production_frame[7]) { }; }/* waitng till Preoduct code read is echoed back */
@@ -1225,7 +1225,7 @@ namespace ValteRo
                     {
                         deviceID = "0" + deviceID;
                     }
-                    if (FnotC == 2/*Fahrenheit enabled*/)
+                    if (FnotC == UnitFahrenheitNotCelsius/*Fahrenheit enabled*/)
                     {
                         maximuminternalmoduletemp = MaxIntTempF;
                     }
@@ -1235,7 +1235,7 @@ namespace ValteRo
                     }
 
                     // Register 0x000A; the readback below must use the same address.
-                    Sending_production_frame = Build_MODBUS_Frame(FC06, " 00 0A", maximuminternalmoduletemp);
+                    Sending_production_frame = Build_MODBUS_Frame(FC06, AO_MaxIntTemp, maximuminternalmoduletemp);
 
                     try
                     {
@@ -1254,7 +1254,7 @@ namespace ValteRo
                         serialPort1.DiscardInBuffer();
 
                         Thread.Sleep(100);
-                        Sending_production_frame = Build_MODBUS_Frame(FC03, " 00 0A", " 00 01");                // function code(1) + register address(2) + no. of register(2)
+                        Sending_production_frame = Build_MODBUS_Frame(FC03, AO_MaxIntTemp, One);                // function code(1) + register address(2) + no. of register(2)
 
                         serialPort1.Write(Sending_production_frame, 0, 8);
                         if (OW_flag == onewire_flag.flag_1_wire) { while (serialPort1.ReadByte() != Sending_production_frame[7]) { }; }/* waitng till Preoduct code read is echoed back */
@@ -1335,7 +1335,7 @@ namespace ValteRo
                     {
                         deviceID = "0" + deviceID;
                     }
-                    if (FnotC == 2/*Fahrenheit enabled*/)
+                    if (FnotC == UnitFahrenheitNotCelsius/*Fahrenheit enabled*/)
                     {
                         minimuminternalmoduletemp = MinIntTempF;
                     }
@@ -1345,7 +1345,7 @@ namespace ValteRo
                     }
 
                     // Register 0x0009; the readback below must use the same address.
-                    Sending_production_frame = Build_MODBUS_Frame(FC06, " 00 09", minimuminternalmoduletemp);
+                    Sending_production_frame = Build_MODBUS_Frame(FC06, AO_MinIntTemp, minimuminternalmoduletemp);
 
                     try
                     {
@@ -1364,7 +1364,7 @@ namespace ValteRo
                         serialPort1.DiscardInBuffer();
 
                         Thread.Sleep(100);
-                        Sending_production_frame = Build_MODBUS_Frame(FC03, " 00 09", " 00 01");                // function code(1) + register address(2) + no. of register(2)
+                        Sending_production_frame = Build_MODBUS_Frame(FC03, AO_MinIntTemp, One);                // function code(1) + register address(2) + no. of register(2)
 
                         serialPort1.Write(Sending_production_frame, 0, 8);
                         if (OW_flag == onewire_flag.flag_1_wire) { while (serialPort1.ReadByte() != Sending_production_frame[7]) { }; }/* waitng till Preoduct code read is echoed back */

@@ -23,7 +23,7 @@ namespace ValteRo
             bool valid = false;
             button1WasClicked = true;
 
-            if (OW_flag == 0)
+            if (OW_flag == onewire_flag.flag_2_wire)
             {
                 if (String.IsNullOrEmpty(textBox1.Text) == false || textBox1.Enabled == false)
                 {
@@ -51,7 +51,7 @@ namespace ValteRo
             {
                 if (serialPort1.IsOpen == false)
                 {
-                    if ((String.IsNullOrEmpty(textBox1.Text) == false && OW_flag == 0) || OW_flag == 1)
+                    if ((String.IsNullOrEmpty(textBox1.Text) == false && OW_flag == onewire_flag.flag_2_wire) || OW_flag == onewire_flag.flag_1_wire)
                     {
                         byte[] Send = new byte[8];
                         ushort[] rdata = new ushort[100];
@@ -65,11 +65,11 @@ namespace ValteRo
                             serialPort1.ReadTimeout = 2000;
 
 
-                            if (valid || OW_flag == 1)
+                            if (valid || OW_flag == onewire_flag.flag_1_wire)
                             {
-                                Send = Build_MODBUS_Frame(FC04, " 00 00", " 00 20");
+                                Send = Build_MODBUS_Frame(FC04, AI_DevVersionString, Thirty_Two);
                                 serialPort1.Write(Send, 0, 8);
-                                if (OW_flag == 1)
+                                if (OW_flag == onewire_flag.flag_1_wire)
                                 {
                                     // Reads and drops bytes up to the first one equal to the last
                                     // sent byte, so the request echoed on the line is not parsed
@@ -84,7 +84,7 @@ namespace ValteRo
 
 
                                 Array.Clear(rdata, 0, 20);
-                                if (OW_flag == 1)
+                                if (OW_flag == onewire_flag.flag_1_wire)
                                 {
                                     // The reply ends at the first '$' (36), or after 70 bytes for
                                     // OW_flag 1 and 65 bytes for OW_flag 0.
@@ -95,7 +95,7 @@ namespace ValteRo
                                         if (rdata[count] == 36) break;
                                     }
                                 }
-                                else if (OW_flag == 0)
+                                else if (OW_flag == onewire_flag.flag_2_wire)
                                 {
                                     for (count = 0; count < 65; count++)
                                     {
@@ -168,11 +168,11 @@ namespace ValteRo
                         serialPort1.DiscardOutBuffer();
                         serialPort1.DiscardInBuffer();
                         serialPort1.ReadTimeout = 2000;
-                        if (valid || OW_flag == 1)
+                        if (valid || OW_flag == onewire_flag.flag_1_wire)
                         {
-                            Send = Build_MODBUS_Frame(FC04, " 00 00", " 00 20");
+                            Send = Build_MODBUS_Frame(FC04, AI_DevVersionString, Thirty_Two);
                             serialPort1.Write(Send, 0, 8);
-                            if (OW_flag == 1)
+                            if (OW_flag == onewire_flag.flag_1_wire)
                             {
                                 while ((ushort)serialPort1.ReadByte() != Send[7])
                                 {
@@ -183,7 +183,7 @@ namespace ValteRo
                             serialPort1.DiscardInBuffer();
 
                             Array.Clear(rdata, 0, 20);
-                            if (OW_flag == 1)
+                            if (OW_flag == onewire_flag.flag_1_wire)
                             {
                                 for (count = 0; count < 70; count++)
                                 {
@@ -192,7 +192,7 @@ namespace ValteRo
                                     if (rdata[count] == 36) break;
                                 }
                             }
-                            else if (OW_flag == 0)
+                            else if (OW_flag == onewire_flag.flag_2_wire)
                             {
                                 for (count = 0; count < 65; count++)
                                 {
@@ -267,7 +267,7 @@ namespace ValteRo
             bool valid = false;
             button1WasClicked = true;
 
-            if (OW_flag == 0)
+            if (OW_flag == onewire_flag.flag_2_wire)
             {
                 #region
                 if (String.IsNullOrEmpty(textBox1.Text) == false || textBox1.Enabled == false)
@@ -303,7 +303,7 @@ namespace ValteRo
             {
                 if (serialPort1.IsOpen == false)
                 {
-                    if ((String.IsNullOrEmpty(textBox1.Text) == false && OW_flag == 0) || OW_flag == 1)
+                    if ((String.IsNullOrEmpty(textBox1.Text) == false && OW_flag == onewire_flag.flag_2_wire) || OW_flag == onewire_flag.flag_1_wire)
                     {
                         byte[] Send = new byte[8];
                         ushort[] rdata = new ushort[100];
@@ -319,11 +319,11 @@ namespace ValteRo
                             serialPort1.DiscardInBuffer();
                             serialPort1.ReadTimeout = 2000;
 
-                            if (valid||OW_flag==1)
+                            if (valid||OW_flag==onewire_flag.flag_1_wire)
                             {
-                                Send = Build_MODBUS_Frame(FC04, " 00 00", " 00 20");
+                                Send = Build_MODBUS_Frame(FC04, AI_DevVersionString, Thirty_Two);
                                 serialPort1.Write(Send, 0, 8);
-                                if (OW_flag == 1)
+                                if (OW_flag == onewire_flag.flag_1_wire)
                                 {
                                     while ((ushort)serialPort1.ReadByte() != Send[7])
                                     {
@@ -334,7 +334,7 @@ namespace ValteRo
                                 serialPort1.DiscardInBuffer();
 
                                 Array.Clear(rdata, 0, 20);
-                                if (OW_flag == 1)
+                                if (OW_flag == onewire_flag.flag_1_wire)
                                 {
                                     for (count = 0; count < 70; count++)
                                     {
@@ -343,7 +343,7 @@ namespace ValteRo
                                         if (rdata[count] == 36) break;
                                     }
                                 }
-                                else if (OW_flag == 0)
+                                else if (OW_flag == onewire_flag.flag_2_wire)
                                 {
                                     for (count = 0; count < 65; count++)
                                     {
@@ -440,11 +440,11 @@ namespace ValteRo
                         serialPort1.DiscardOutBuffer();
                         serialPort1.DiscardInBuffer();
                         serialPort1.ReadTimeout = 2000;
-                        if (valid||OW_flag==1)
+                        if (valid||OW_flag==onewire_flag.flag_1_wire)
                         {
-                            Send = Build_MODBUS_Frame(FC04, " 00 00", " 00 20");
+                            Send = Build_MODBUS_Frame(FC04, AI_DevVersionString, Thirty_Two);
                             serialPort1.Write(Send, 0, 8);
-                            if (OW_flag == 1)
+                            if (OW_flag == onewire_flag.flag_1_wire)
                             {
                                 while ((ushort)serialPort1.ReadByte() != Send[7])
                                 {
@@ -453,7 +453,7 @@ namespace ValteRo
                             }
 
                             Array.Clear(rdata, 0, 20);
-                            if (OW_flag == 1)
+                            if (OW_flag == onewire_flag.flag_1_wire)
                             {
                                 for (count = 0; count < 70; count++)
                                 {
@@ -462,7 +462,7 @@ namespace ValteRo
                                     if (rdata[count] == 36) break;
                                 }
                             }
-                            else if (OW_flag == 0)
+                            else if (OW_flag == onewire_flag.flag_2_wire)
                             {
                                 for (count = 0; count < 65; count++)
                                 {
@@ -544,11 +544,11 @@ namespace ValteRo
             byte[] Send = new byte[1] { 0X78 };//"x"
             serialPort1.Write(Send, 0, 1);
             Array.Clear(rdata, 0, 2);
-            if(OW_flag==1)
+            if(OW_flag==onewire_flag.flag_1_wire)
             {
                 while ((ushort)serialPort1.ReadByte() != 0x78);
             }
-            if (OW_flag == 1)
+            if (OW_flag == onewire_flag.flag_1_wire)
             {
                 for (count = 0; count < 70; count++)
                 {
@@ -557,7 +557,7 @@ namespace ValteRo
                     if (rdata[count] == 36) break;
                 }
             }
-            else if (OW_flag == 0)
+            else if (OW_flag == onewire_flag.flag_2_wire)
             {
                 for (count = 0; count < 65; count++)
                 {
@@ -596,9 +596,9 @@ namespace ValteRo
         {
             byte[] buf = new byte[8];
 
-            if (OW_flag == 1)
+            if (OW_flag == onewire_flag.flag_1_wire)
             { str_send = "11" + FC + Offset + str_send; }
-            else if (OW_flag == 0)
+            else if (OW_flag == onewire_flag.flag_2_wire)
             { str_send = deviceID + FC + Offset + str_send; }
 
             buf = StringToByteArray(str_send);
@@ -744,9 +744,9 @@ namespace ValteRo
                 int k = 0;
                 try
                 {
-                    Send = Build_MODBUS_Frame(FC03, " 00 00", " 00 10");
+                    Send = Build_MODBUS_Frame(FC03, Zero, Sixteen);
                     serialPort1.Write(Send, 0, 8);
-                    if (OW_flag == 1)
+                    if (OW_flag == onewire_flag.flag_1_wire)
                     {
                         while ((ushort)serialPort1.ReadByte() != Send[7])
                         {
@@ -1118,7 +1118,7 @@ namespace ValteRo
                 serialPort1.ReadTimeout = 5000;
 
                 serialPort1.Write(Send, 0, 1);
-                if (OW_flag == 1)
+                if (OW_flag == onewire_flag.flag_1_wire)
                 {
                     while ((ushort)serialPort1.ReadByte() != 0x41)
                     {
@@ -1127,7 +1127,7 @@ namespace ValteRo
                 }
                 Array.Clear(rdata, 0, 9);
                 serialPort1.Write(Send2, 0, 2);
-                if (OW_flag == 1)
+                if (OW_flag == onewire_flag.flag_1_wire)
                 {
                     while ((ushort)serialPort1.ReadByte() != 0x13)
                     {

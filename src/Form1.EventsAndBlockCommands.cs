@@ -125,18 +125,18 @@ namespace ValteRo
                 // With OW_flag == 1, every byte sent comes back as an echo. Incoming bytes are
                 // discarded until the echo arrives; if it never does, ReadByte times out after
                 // 5000 ms and the catch returns false.
-                if (OW_flag == 1)
+                if (OW_flag == onewire_flag.flag_1_wire)
                 {
                     while ((UInt16)(serialPort1.ReadByte()) != 0x41);
                 }
                 Array.Clear(spi_read_data_1, 0, 9);
                 serialPort1.Write(write_address_HighByte, 0, 1);
-                if (OW_flag == 1)
+                if (OW_flag == onewire_flag.flag_1_wire)
                 {
                     while ((UInt16)(serialPort1.ReadByte()) != 0x00);
                 }
                 serialPort1.Write(write_address_LowByte, 0, 1);
-                if (OW_flag == 1)
+                if (OW_flag == onewire_flag.flag_1_wire)
                 {
                     while ((UInt16)(serialPort1.ReadByte()) != 0x00);
 
@@ -193,7 +193,7 @@ namespace ValteRo
                     {
                         data_buff[0] = write_buffer[jj];
                         serialPort1.Write(data_buff, 0, 1);
-                        if (OW_flag == 1)
+                        if (OW_flag == onewire_flag.flag_1_wire)
                         {
                             while ((UInt16)(serialPort1.ReadByte()) != data_buff[0]) ;
                         }
@@ -238,18 +238,18 @@ namespace ValteRo
                 serialPort1.ReadTimeout = 5000;
 
                 serialPort1.Write(write_buff, 0, 1);
-                if (OW_flag == 1)
+                if (OW_flag == onewire_flag.flag_1_wire)
                 {
                     while ((UInt16)(serialPort1.ReadByte()) != 0x67) ;
                 }
                 serialPort1.Write(write_big_buff, 0, 2);
-                if (OW_flag == 1)
+                if (OW_flag == onewire_flag.flag_1_wire)
                 {
                     while ((UInt16)(serialPort1.ReadByte()) != 0x40) ;
                     while ((UInt16)(serialPort1.ReadByte()) != 0x00) ;
                 }
                 serialPort1.Write(cmd_issue, 0, 1);
-                if (OW_flag == 1)
+                if (OW_flag == onewire_flag.flag_1_wire)
                 {
                     while ((UInt16)(serialPort1.ReadByte()) != 0x46) ;
                 }
@@ -333,19 +333,19 @@ namespace ValteRo
                 serialPort1.DiscardInBuffer();
                 serialPort1.ReadTimeout = 5000;
                 serialPort1.Write(write_buff, 0, 1);
-                if (OW_flag == 1)
+                if (OW_flag == onewire_flag.flag_1_wire)
                 {
                     while ((UInt16)(serialPort1.ReadByte()) != 0x41);
                 }
                 Array.Clear(spi_read_data_1, 0, 9);
                 serialPort1.Write(write_address_HighByte, 0, 1);
-                if (OW_flag == 1)
+                if (OW_flag == onewire_flag.flag_1_wire)
                 {
                     while ((UInt16)(serialPort1.ReadByte()) != 0x3f) ;
 
                 }
                 serialPort1.Write(write_address_LowByte, 0, 1);
-                if (OW_flag == 1)
+                if (OW_flag == onewire_flag.flag_1_wire)
                 {
                     while ((UInt16)(serialPort1.ReadByte()) != 0x80) ;
 
@@ -379,7 +379,7 @@ namespace ValteRo
                 serialPort1.ReadTimeout = 2000;
                 serialPort1.Write(write_buff, 0, 1);
                 Array.Clear(spi_read_data_1, 0, 2);
-                if (OW_flag == 1)
+                if (OW_flag == onewire_flag.flag_1_wire)
                 {
                     while ((UInt16)(serialPort1.ReadByte()) != 0x45);
                 }
@@ -594,7 +594,7 @@ namespace ValteRo
                 byte[] write_scan_buff = new byte[1];
                 write_scan_buff[0] = (byte)(0x73);
                 serialPort1.Write(write_scan_buff, 0, 1);
-                if (OW_flag == 1)
+                if (OW_flag == onewire_flag.flag_1_wire)
                 {
                     while ((UInt16)(serialPort1.ReadByte()) != 0x73) ;
                 }
@@ -658,11 +658,11 @@ namespace ValteRo
                     serialPort1.ReadTimeout = 2000;
                     byte[] ascii_modbus = new byte[8];
                     string[] modbus = new string[2];
-                    ascii_modbus = Build_MODBUS_Frame(FC04, " 00 00", " 00 20");
+                    ascii_modbus = Build_MODBUS_Frame(FC04, AI_DevVersionString, Thirty_Two);
                     serialPort1.Write(ascii_modbus, 0, 8);
                     // The echo is awaited only on the last frame byte, ascii_modbus[7]; the same
                     // loop skips the earlier echoed bytes.
-                    if (OW_flag == 1)
+                    if (OW_flag == onewire_flag.flag_1_wire)
                     {
                         while ((UInt16)(serialPort1.ReadByte()) != ascii_modbus[7]) ;
                     }

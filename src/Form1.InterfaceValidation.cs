@@ -166,7 +166,7 @@ namespace ValteRo
 
                 // Only an echo of the 0xAB probe while OW_flag is 1 sets OW_validate. Any other
                 // byte, or an echo with OW_flag 0, closes the port and shows MsgW12.
-                if (INV_buffer[0] == send_data_inv[0] && OW_flag == 1)
+                if (INV_buffer[0] == send_data_inv[0] && OW_flag == onewire_flag.flag_1_wire)
                 {
 
                     OW_validate = 1;
@@ -193,7 +193,7 @@ namespace ValteRo
                 // INV_buffer[0] is 0 here when Open or the probe read failed before a byte
                 // arrived. With OW_flag 0, a missing echo is taken as a MODBUS link unless the ID
                 // box is empty and enabled.
-                if (INV_buffer[0] == 0 && OW_flag == 0)
+                if (INV_buffer[0] == 0 && OW_flag == onewire_flag.flag_2_wire)
                 {
                     if (System.String.IsNullOrEmpty(textBox1.Text) && textBox1.Enabled == true)
                     {
@@ -215,7 +215,7 @@ namespace ValteRo
 
                     }
                 }
-                else if(INV_buffer[0] == 0 && OW_flag == 1){
+                else if(INV_buffer[0] == 0 && OW_flag == onewire_flag.flag_1_wire){
                     serialPort1.Close();
                     DeviceInfo_conn.Text = "COM Port is Not Available";
                     DeviceInfo_conn.BackColor = System.Drawing.Color.MistyRose;
@@ -227,7 +227,7 @@ namespace ValteRo
                     this.updted_DeviceInfo.Text = "?";
                     this.updted_SoftInfo.Text = "?";
                 }
-                else if (INV_buffer[0] == 0 && OW_flag == 0)
+                else if (INV_buffer[0] == 0 && OW_flag == onewire_flag.flag_2_wire)
                 {
                     DeviceInfo_conn.Text = "COM Port is Not Available";
                     DeviceInfo_conn.BackColor = System.Drawing.Color.MistyRose;
@@ -316,7 +316,7 @@ namespace ValteRo
 
                 // Same echo rule as in validate_interface: the 0xAB echo counts only while OW_flag
                 // is 1.
-                if (INV_buffer[0] == send_data_inv[0] && OW_flag == 1)
+                if (INV_buffer[0] == send_data_inv[0] && OW_flag == onewire_flag.flag_1_wire)
                 {
 
                     OW_validate = 1;
@@ -381,7 +381,7 @@ namespace ValteRo
 
                         // Build_MODBUS_Frame must return at least 8 bytes, since exactly 8 are
                         // written.
-                        send_array = Build_MODBUS_Frame(FC04, " 00 00", " 00 20");
+                        send_array = Build_MODBUS_Frame(FC04, AI_DevVersionString, Thirty_Two);
 
                         serialPort1.Write(send_array, 0, 8);
 
@@ -541,7 +541,7 @@ namespace ValteRo
             {
                 // Reached when opening the port, the selection lookup, the probe read or the ID
                 // parse throws. INV_buffer[0] still 0 means the probe got no reply.
-                if (INV_buffer[0] == 0 && OW_flag == 0)
+                if (INV_buffer[0] == 0 && OW_flag == onewire_flag.flag_2_wire)
                 {
                     // An address that is not hex is refused like an empty one.
                     if ((System.String.IsNullOrEmpty(textBox1.Text) && textBox1.Enabled == true) || !int.TryParse(textBox1.Text, System.Globalization.NumberStyles.HexNumber, null, out deviceIDhex))
@@ -581,7 +581,7 @@ namespace ValteRo
 
                             serialPort1.ReadTimeout = 2000;
 
-                            send_array = Build_MODBUS_Frame(FC04, " 00 00", " 00 20");
+                            send_array = Build_MODBUS_Frame(FC04, AI_DevVersionString, Thirty_Two);
 
                             serialPort1.Write(send_array, 0, 8);
 
@@ -608,7 +608,7 @@ namespace ValteRo
                             {
                                         MOD_validate = 1;
 
-                            }else if (product_verion.Contains("xBHTC") && OW_flag == 0 && textBox1.Enabled == true) {
+                            }else if (product_verion.Contains("xBHTC") && OW_flag == onewire_flag.flag_2_wire && textBox1.Enabled == true) {
                                 OW_validate = 0;
 
                                 this.BeginInvoke((MethodInvoker)delegate ()
@@ -696,7 +696,7 @@ namespace ValteRo
                     }
 
                 }
-                else if (INV_buffer[0] == 0 && OW_flag == 1)
+                else if (INV_buffer[0] == 0 && OW_flag == onewire_flag.flag_1_wire)
                 {
                     // OW_flag is 1 but the probe got no reply: the port is closed, timer1 is
                     // stopped and MsgW02 is shown.
@@ -725,7 +725,7 @@ namespace ValteRo
 
 
                 }
-                else if (INV_buffer[0] == 0 && OW_flag == 0)
+                else if (INV_buffer[0] == 0 && OW_flag == onewire_flag.flag_2_wire)
                 {
                     serialPort1.Close();
 

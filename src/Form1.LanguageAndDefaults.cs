@@ -874,7 +874,7 @@ namespace ValteRo
 
                 // Same register text " 00 10" as in Save_Param_to_default_Click; only the value
                 // Factory_Default differs.
-                byte[] Fact_Param = Build_MODBUS_Frame(FC06, " 00 10", Factory_Default);
+                byte[] Fact_Param = Build_MODBUS_Frame(FC06, AO_CommandRegister, Factory_Default);
 
                 // Cleared so that only this write decides the outcome. An exception in this block
                 // shows MsgE10, and timer1 stays stopped, because the re-enable branch inside is
@@ -952,7 +952,7 @@ namespace ValteRo
 
                 // Same register text " 00 10" as Factory_Defalut_Click, written with
                 // Set_Default_Param instead.
-                byte[] Def_Param = Build_MODBUS_Frame(FC06, " 00 10", Set_Default_Param);
+                byte[] Def_Param = Build_MODBUS_Frame(FC06, AO_CommandRegister, Set_Default_Param);
 
                 // Cleared as in Factory_Defalut_Click. An exception here shows MsgE10, and timer1
                 // then stays stopped.

@@ -40,7 +40,7 @@ namespace ValteRo
                 // deviceID is changed in place, so a one-character ID such as "5" stays "05" for
                 // later calls. Once it has two characters the condition no longer matches. The
                 // padding is applied only when OW_flag is 0.
-                if (OW_flag == 0 && deviceID.Length == 1)
+                if (OW_flag == onewire_flag.flag_2_wire && deviceID.Length == 1)
                 {
                     deviceID = "0" + deviceID;
                 }
@@ -91,7 +91,7 @@ namespace ValteRo
 
                     Frame_High_Warning = " " + string1_Temp + string2_Temp;
                     //<Frame_High_Warning contains the value to be written by user to the BFC7's MODBUS HOLDING register address (00 07)
-                    ModBusFrame_instance = Build_MODBUS_Frame(FC06, " 00 07", Frame_High_Warning); // "reg_address" = " 00 07"
+                    ModBusFrame_instance = Build_MODBUS_Frame(FC06, AO_setHiWarningProcessTemp, Frame_High_Warning); // "reg_address" = " 00 07"
                                                                                                     //< 'Build_MODBUS_Frame' builds the frame according to Function Codes passed ( 'FC06' )
 
                     try
@@ -102,7 +102,7 @@ namespace ValteRo
                         // first one equal to the request's last byte (index 7), and the reply is
                         // read after that. If no such byte arrives, ReadByte throws
                         // TimeoutException after ReadTimeout (3000 ms) and the catch below runs.
-                        if (OW_flag == 1)
+                        if (OW_flag == onewire_flag.flag_1_wire)
                         {
                             while ((ushort)serialPort1.ReadByte() != ModBusFrame_instance[7]) ; //repeat until "slave id"
                         }
@@ -123,10 +123,10 @@ namespace ValteRo
                         System.Threading.Thread.Sleep(40);//wait 40ms       //------------------------------------
 
                         // II/O 2. Verification by reading register back again
-                        ModBusFrame_instance = Build_MODBUS_Frame(FC03, " 00 07", " 00 01"); //<'FC03' frame response contains the [ variable value ] one register loaded
+                        ModBusFrame_instance = Build_MODBUS_Frame(FC03, AO_setHiWarningProcessTemp, One); //<'FC03' frame response contains the [ variable value ] one register loaded
                                                                                              // at "reg_address" = 00 07.
                         serialPort1.Write(ModBusFrame_instance, 0, 8); // write ADU frame over serial port E.g Frame for BFC7-B1
-                        if (OW_flag == 1)
+                        if (OW_flag == onewire_flag.flag_1_wire)
                         {
                             while ((ushort)serialPort1.ReadByte() != ModBusFrame_instance[7]) ;//repeat until "slave id"
 
@@ -222,7 +222,7 @@ namespace ValteRo
                     return;
                 }
 
-                if (OW_flag == 0 && deviceID.Length == 1)
+                if (OW_flag == onewire_flag.flag_2_wire && deviceID.Length == 1)
                 {
                     deviceID = "0" + deviceID;
                 }
@@ -267,7 +267,7 @@ namespace ValteRo
 
                     Frame_Low_Warning = " " + string1_Temp + string2_Temp;
                     //<Frame_Low_Warning contains the value to be written by user to the BFC7's MODBUS HOLDING register address (00 08)
-                    ModBusFrame_instance = Build_MODBUS_Frame(FC06, " 00 08", Frame_Low_Warning); // "reg_address" = " 00 08"
+                    ModBusFrame_instance = Build_MODBUS_Frame(FC06, AO_setLoWarningProcessTemp, Frame_Low_Warning); // "reg_address" = " 00 08"
                                                                                                    //< 'Build_MODBUS_Frame' builds the frame according to Function Codes passed ( 'FC06' )
 
                     try
@@ -275,7 +275,7 @@ namespace ValteRo
                         // The timer is not stopped inside this method; Set_Lowarproc_Click stops
                         // it before calling.
                         serialPort1.Write(ModBusFrame_instance, 0, 8);  // Write the BFC7 MODBUS frame with the value into the serial port
-                        if (OW_flag == 1)
+                        if (OW_flag == onewire_flag.flag_1_wire)
                         {
                             while ((ushort)serialPort1.ReadByte() != ModBusFrame_instance[7]) ; //repeat until "slave id"
                         }
@@ -291,10 +291,10 @@ namespace ValteRo
                         System.Threading.Thread.Sleep(40);//wait 40ms       //------------------------------------
 
                         // II/O 2. Verification by reading register back again
-                        ModBusFrame_instance = Build_MODBUS_Frame(FC03, " 00 08", " 00 01"); //<'FC03' frame response contains the [ variable value ] one register loaded
+                        ModBusFrame_instance = Build_MODBUS_Frame(FC03, AO_setLoWarningProcessTemp, One); //<'FC03' frame response contains the [ variable value ] one register loaded
                                                                                              // at "reg_address" = 00 08.
                         serialPort1.Write(ModBusFrame_instance, 0, 8); // write ADU frame over serial port E.g Frame for BFC7-B1
-                        if (OW_flag == 1)
+                        if (OW_flag == onewire_flag.flag_1_wire)
                         {
                             while ((ushort)serialPort1.ReadByte() != ModBusFrame_instance[7]) ;//repeat until "slave id"
 
@@ -403,7 +403,7 @@ namespace ValteRo
             timer1.Enabled = false; // stop temperature reading when writing value
             // When LnC is 4 the limiter variants run instead. Read_Param likewise reads registers
             // 00 02 and 00 03 instead of 00 00 and 00 01 in that case.
-            if (LnC != 4)
+            if (LnC != LIMITER)
             {
                 Set_Hysteresis(); }
             else
@@ -436,7 +436,7 @@ namespace ValteRo
                 return; // Do Nothing
             }
             timer1.Enabled = false; // stop temperature reading when writing value
-            if (LnC != 4)
+            if (LnC != LIMITER)
             {
                 Set_TemperatureSetpoint();
             }
@@ -568,7 +568,7 @@ namespace ValteRo
                     return; // Do Nothing
                 }
 
-                if (OW_flag == 0 && deviceID.Length == 1)
+                if (OW_flag == onewire_flag.flag_2_wire && deviceID.Length == 1)
                 {
                     deviceID = "0" + deviceID;
                 }
@@ -580,15 +580,15 @@ namespace ValteRo
                     // about 3 s, so a full pass can hold the form for about 6 × 3 s + 5 × 70 ms =
                     // 18.35 s.
                     timer1.Enabled = false; // stop temperature reading while reading values
-                    if (LnC != 4)
-                        ModBusFrame_Instance1 = Build_MODBUS_Frame(FC03, " 00 00", " 00 01");  //<'FC03' frame response contains the [ variable value ] one register loaded at "reg_address" = 00 00.
+                    if (LnC != LIMITER)
+                        ModBusFrame_Instance1 = Build_MODBUS_Frame(FC03, AO_setTemp, One);  //<'FC03' frame response contains the [ variable value ] one register loaded at "reg_address" = 00 00.
                     else
-                        ModBusFrame_Instance1 = Build_MODBUS_Frame(FC03, " 00 02", " 00 01");  //<'FC03' frame response contains the [ variable value ] one register loaded at "reg_address" = 00 02.
+                        ModBusFrame_Instance1 = Build_MODBUS_Frame(FC03, AO_setLimiterTemp, One);  //<'FC03' frame response contains the [ variable value ] one register loaded at "reg_address" = 00 02.
 
                     // Write 'ModBusRequest' frame on serial port
                     serialPort1.Write(ModBusFrame_Instance1, 0, 8);
 
-                    if (OW_flag == 1)
+                    if (OW_flag == onewire_flag.flag_1_wire)
                     {
                         while ((ushort)serialPort1.ReadByte() != ModBusFrame_Instance1[7]) ; //repeat until "slave id" is there in received frame
                     }
@@ -656,15 +656,15 @@ namespace ValteRo
                     serialPort1.DiscardInBuffer(); //
                     serialPort1.ReadTimeout = 3000;//--------------
 
-                    if (LnC != 4)
-                        ModBusFrame_Instance1 = Build_MODBUS_Frame(FC03, " 00 01", " 00 01");  //<'FC03' frame response contains the [ variable value ] one register loaded at "reg_address" = 00 01.
+                    if (LnC != LIMITER)
+                        ModBusFrame_Instance1 = Build_MODBUS_Frame(FC03, AO_setHysteresis, One);  //<'FC03' frame response contains the [ variable value ] one register loaded at "reg_address" = 00 01.
                     else
-                        ModBusFrame_Instance1 = Build_MODBUS_Frame(FC03, " 00 03", " 00 01");  //<'FC03' frame response contains the [ variable value ] one register loaded at "reg_address" = 00 03.
+                        ModBusFrame_Instance1 = Build_MODBUS_Frame(FC03, AO_setLimiterHysteresis, One);  //<'FC03' frame response contains the [ variable value ] one register loaded at "reg_address" = 00 03.
 
                     // Write 'ModBusRequest' frame on serial port
                     serialPort1.Write(ModBusFrame_Instance1, 0, 8);
 
-                    if (OW_flag == 1)
+                    if (OW_flag == onewire_flag.flag_1_wire)
                     {
                         while ((ushort)serialPort1.ReadByte() != ModBusFrame_Instance1[7]) ; //repeat until "slave id" is there in received frame
                     }
@@ -722,11 +722,11 @@ namespace ValteRo
                     serialPort1.ReadTimeout = 3000;//--------------
 
                     // Request to read 1 register from address plc specific START_ADDRESS_READ(00 05)
-                    ModBusFrame_Instance1 = Build_MODBUS_Frame(FC03, " 00 05", " 00 01");  //<'FC03' frame response contains the [ variable value ] one register loaded at "reg_address" = 00 05.
+                    ModBusFrame_Instance1 = Build_MODBUS_Frame(FC03, AO_setHiWarningIntTemp, One);  //<'FC03' frame response contains the [ variable value ] one register loaded at "reg_address" = 00 05.
                                                                                            // Write 'ModBusRequest' frame on serial port
                     serialPort1.Write(ModBusFrame_Instance1, 0, 8);
 
-                    if (OW_flag == 1)
+                    if (OW_flag == onewire_flag.flag_1_wire)
                     {
                         while ((ushort)serialPort1.ReadByte() != ModBusFrame_Instance1[7]) ; //repeat until "slave id" is there in received frame
                     }
@@ -784,11 +784,11 @@ namespace ValteRo
                     serialPort1.ReadTimeout = 3000;//--------------
 
                     // Request to read 1 register from address plc specific START_ADDRESS_READ(00 06)
-                    ModBusFrame_Instance1 = Build_MODBUS_Frame(FC03, " 00 06", " 00 01");  //<'FC03' frame response contains the [ variable value ] one register loaded at "reg_address" = 00 06.
+                    ModBusFrame_Instance1 = Build_MODBUS_Frame(FC03, AO_setLoWarningIntTemp, One);  //<'FC03' frame response contains the [ variable value ] one register loaded at "reg_address" = 00 06.
                                                                                            // Write 'ModBusRequest' frame on serial port
                     serialPort1.Write(ModBusFrame_Instance1, 0, 8);
 
-                    if (OW_flag == 1)
+                    if (OW_flag == onewire_flag.flag_1_wire)
                     {
                         while ((ushort)serialPort1.ReadByte() != ModBusFrame_Instance1[7]) ; //repeat until "slave id" is there in received frame
                     }
@@ -844,11 +844,11 @@ namespace ValteRo
                     serialPort1.ReadTimeout = 3000;//--------------
 
                     // Request to read 1 register from address plc specific START_ADDRESS_READ(00 07)
-                    ModBusFrame_Instance1 = Build_MODBUS_Frame(FC03, " 00 07", " 00 01");  //<'FC03' frame response contains the [ variable value ] one register loaded at "reg_address" = 00 07.
+                    ModBusFrame_Instance1 = Build_MODBUS_Frame(FC03, AO_setHiWarningProcessTemp, One);  //<'FC03' frame response contains the [ variable value ] one register loaded at "reg_address" = 00 07.
                                                                                            // Write 'ModBusRequest' frame on serial port
                     serialPort1.Write(ModBusFrame_Instance1, 0, 8);
 
-                    if (OW_flag == 1)
+                    if (OW_flag == onewire_flag.flag_1_wire)
                     {
                         while ((ushort)serialPort1.ReadByte() != ModBusFrame_Instance1[7]) ; //repeat until "slave id" is there in received frame
                     }
@@ -906,11 +906,11 @@ namespace ValteRo
                     serialPort1.ReadTimeout = 3000;//--------------
 
                     // Request to read 1 register from address plc specific START_ADDRESS_READ(00 08)
-                    ModBusFrame_Instance1 = Build_MODBUS_Frame(FC03, " 00 08", " 00 01");  //<'FC03' frame response contains the [ variable value ] one register loaded at "reg_address" = 00 08.
+                    ModBusFrame_Instance1 = Build_MODBUS_Frame(FC03, AO_setLoWarningProcessTemp, One);  //<'FC03' frame response contains the [ variable value ] one register loaded at "reg_address" = 00 08.
                                                                                            // Write 'ModBusRequest' frame on serial port
                     serialPort1.Write(ModBusFrame_Instance1, 0, 8);
 
-                    if (OW_flag == 1)
+                    if (OW_flag == onewire_flag.flag_1_wire)
                     {
                         while ((ushort)serialPort1.ReadByte() != ModBusFrame_Instance1[7]) ; //repeat until "slave id" is there in received frame
                     }
@@ -1061,7 +1061,7 @@ namespace ValteRo
             // Stored values are tenths of a degree Celsius. With FnotC at 2 they are shown in
             // Fahrenheit: 250 becomes 250 * 1.8 + 320 = 770, which Div10Round turns into whole
             // degrees.
-            if (FnotC == 2)
+            if (FnotC == UnitFahrenheitNotCelsius)
             {
                 boxIndex = 0;
                 for (int row = 4; row < 10; row++)
@@ -1171,7 +1171,7 @@ namespace ValteRo
                         // The file always holds tenths of a degree Celsius: 77 in Fahrenheit mode
                         // and 25 in Celsius mode are both written as 250. An empty or non-numeric
                         // box makes int.Parse throw, which ends in MsgW05.
-                        if (FnotC == 2)
+                        if (FnotC == UnitFahrenheitNotCelsius)
                         {
                             for (int i = 0; i < Lbltxt.Length; i++)
                             {
@@ -1228,7 +1228,7 @@ namespace ValteRo
                 // this literal must match, character for character, the string written into
                 // Soft_info.
                 if ((!string.IsNullOrEmpty(textBox1.Text) && button1WasClicked && Soft_info.Text != "No applictaion firmware Present") ||
-                (OW_flag == 1 && !textBox1.Enabled && button1WasClicked && Soft_info.Text != "No applictaion firmware Present"))
+                (OW_flag == onewire_flag.flag_1_wire && !textBox1.Enabled && button1WasClicked && Soft_info.Text != "No applictaion firmware Present"))
                 {// if button "Device Info" has been clicked as well as does the textbox has some Value
 
                     //  01)-------------- Device Coil  --------------------//

@@ -47,7 +47,7 @@ namespace ValteRo
                 else
                 {
                     //Pad a single-digit ID to two digits.
-                    if (OW_flag == 0)
+                    if (OW_flag == onewire_flag.flag_2_wire)
                     {
                         if (deviceID.Length == 1)
                         {
@@ -57,7 +57,7 @@ namespace ValteRo
 
                     // Register 0x0010 takes Reset_Counter as the value string, in the same
                     // position as the " HH LL" values of the other methods.
-                    move_commandMB = Build_MODBUS_Frame(FC06, " 00 10", Reset_Counter);
+                    move_commandMB = Build_MODBUS_Frame(FC06, AO_CommandRegister, Reset_Counter);
 
                     try
                     {
@@ -158,7 +158,7 @@ namespace ValteRo
                 {
 
                     //Pad a single-digit ID to two digits.
-                    if (OW_flag == 0)
+                    if (OW_flag == onewire_flag.flag_2_wire)
                     {
                         if (deviceID.Length == 1)
                         {
@@ -171,7 +171,7 @@ namespace ValteRo
 
                     // No conversion step here, unlike the setpoint methods, so the field's text is
                     // passed straight through as the value.
-                    move_commandMB = Build_MODBUS_Frame(FC06, " 00 0D", SensorErrorDiffCounter_ascii);
+                    move_commandMB = Build_MODBUS_Frame(FC06, AO_SensorErrorDiffCounter, SensorErrorDiffCounter_ascii);
 
                     try
                     {
@@ -182,7 +182,7 @@ namespace ValteRo
                         serialPort1.Write(move_commandMB, 0, 8);
                         
 
-                        if (OW_flag == 1)
+                        if (OW_flag == onewire_flag.flag_1_wire)
                         {
 
                             while (serialPort1.ReadByte() != move_commandMB[7]) ;		//Skip the echo for the OW version, as the write with RTS toggling mucks with the read buffer.
@@ -205,11 +205,11 @@ namespace ValteRo
 
                         // Reads one register at 0x000D. Its 7-byte reply is compared with the echo
                         // below.
-                        move_commandMB = Build_MODBUS_Frame(FC03, " 00 0D", " 00 01");
+                        move_commandMB = Build_MODBUS_Frame(FC03, AO_SensorErrorDiffCounter, One);
 
 
                         serialPort1.Write(move_commandMB, 0, 8);
-                        if (OW_flag == 1)
+                        if (OW_flag == onewire_flag.flag_1_wire)
                         {
 
                             while (serialPort1.ReadByte() != move_commandMB[7]) ;		//Skip the echo for the OW version, as the write with RTS toggling mucks with the read buffer.
@@ -306,7 +306,7 @@ namespace ValteRo
                 {
 
                     //Pad a single-digit ID to two digits.
-                    if (OW_flag == 0)
+                    if (OW_flag == onewire_flag.flag_2_wire)
                     {
                         if (deviceID.Length == 1)
                         {
@@ -352,7 +352,7 @@ namespace ValteRo
                             DataDecimal = " " + DataDecimal1 + DataDecimal2;
 
 
-                            move_commandMB = Build_MODBUS_Frame(FC06, " 00 02", DataDecimal);                   //Build a FC06 Modbus frame.
+                            move_commandMB = Build_MODBUS_Frame(FC06, AO_setLimiterTemp, DataDecimal);                   //Build a FC06 Modbus frame.
                             try
                             {
 
@@ -361,7 +361,7 @@ namespace ValteRo
                                 serialPort1.Write(move_commandMB, 0, 8);
 
 
-                                if (OW_flag == 1)
+                                if (OW_flag == onewire_flag.flag_1_wire)
                                 {
                                     while (serialPort1.ReadByte() != move_commandMB[7]) ;		//Skip the echo for the OW version, as the write with RTS toggling mucks with the read buffer.
 
@@ -379,11 +379,11 @@ namespace ValteRo
                                 Thread.Sleep(70);                                   //Wait and compare both registers.
 
                                 DataDecimal = " 03 00 00 00 01";
-                                move_commandMB = Build_MODBUS_Frame(FC03, " 00 02", " 00 01");                      //Build a FC03 Modbus frame to read back the value.
+                                move_commandMB = Build_MODBUS_Frame(FC03, AO_setLimiterTemp, One);                      //Build a FC03 Modbus frame to read back the value.
 
 
                                 serialPort1.Write(move_commandMB, 0, 8);
-                                if (OW_flag == 1)
+                                if (OW_flag == onewire_flag.flag_1_wire)
                                 {
 
                                     while (serialPort1.ReadByte() != move_commandMB[7]) ;		//Skip the echo for the OW version, as the write with RTS toggling mucks with the read buffer.
@@ -501,7 +501,7 @@ namespace ValteRo
                 {
 
                     //Pad a single-digit ID to two digits.
-                    if (OW_flag == 0)
+                    if (OW_flag == onewire_flag.flag_2_wire)
                     {
                         // deviceID is a field, so the padded form stays for later calls, for
                         // example "5" becomes "05". Longer IDs, and every ID when OW_flag is 1,
@@ -567,7 +567,7 @@ namespace ValteRo
                             // string follows in the same form. An FC06 request is 8 bytes:
                             // address, function, two register bytes, two value bytes, two CRC
                             // bytes.
-                            move_commandMB = Build_MODBUS_Frame(FC06, " 00 00", DataDecimal);                   //Build a FC06 Modbus frame.
+                            move_commandMB = Build_MODBUS_Frame(FC06, AO_setTemp, DataDecimal);                   //Build a FC06 Modbus frame.
                             try
                             {
 
@@ -581,7 +581,7 @@ namespace ValteRo
                                 // Each ReadByte waits at most ReadTimeout (3000 ms). If the last
                                 // frame byte never comes back, the skip loop ends with a
                                 // TimeoutException in the inner catch.
-                                if (OW_flag == 1)
+                                if (OW_flag == onewire_flag.flag_1_wire)
                                 {
                                     while (serialPort1.ReadByte() != move_commandMB[7]) ;		//Skip the echo for the OW version, as the write with RTS toggling mucks with the read buffer.
 
@@ -607,11 +607,11 @@ namespace ValteRo
                                 // " 00 01" is the register count. One register gives a 7-byte
                                 // reply: address, function, byte count 2, two data bytes, two CRC
                                 // bytes.
-                                move_commandMB = Build_MODBUS_Frame(FC03, " 00 00", " 00 01");                      //Build a FC03 Modbus frame to read back the value.
+                                move_commandMB = Build_MODBUS_Frame(FC03, AO_setTemp, One);                      //Build a FC03 Modbus frame to read back the value.
 
 
                                 serialPort1.Write(move_commandMB, 0, 8);
-                                if (OW_flag == 1)
+                                if (OW_flag == onewire_flag.flag_1_wire)
                                 {
 
                                     while (serialPort1.ReadByte() != move_commandMB[7]) ;		//Skip the echo for the OW version, as the write with RTS toggling mucks with the read buffer.
@@ -738,7 +738,7 @@ namespace ValteRo
                 {
 
                     //Pad a single-digit ID to two digits.
-                    if (OW_flag == 0)
+                    if (OW_flag == onewire_flag.flag_2_wire)
                     {
                         if (deviceID.Length == 1)
                         {
@@ -783,7 +783,7 @@ namespace ValteRo
                             DataDecimal2 = " " + DataDecimal2;
                             DataDecimal = " " + DataDecimal1 + DataDecimal2;
 
-                            move_commandMB = Build_MODBUS_Frame(FC06, " 00 03", DataDecimal);                   //Build a FC06 Modbus frame.
+                            move_commandMB = Build_MODBUS_Frame(FC06, AO_setLimiterHysteresis, DataDecimal);                   //Build a FC06 Modbus frame.
                             try
                             {
 
@@ -792,7 +792,7 @@ namespace ValteRo
                                 serialPort1.Write(move_commandMB, 0, 8);
 
 
-                                if (OW_flag == 1)
+                                if (OW_flag == onewire_flag.flag_1_wire)
                                 {
                                     while (serialPort1.ReadByte() != move_commandMB[7]) ;		//Skip the echo for the OW version, as the write with RTS toggling mucks with the read buffer.
 
@@ -809,12 +809,12 @@ namespace ValteRo
 
                                 Thread.Sleep(70);                                   //Wait and compare both registers.
 
-                                move_commandMB = Build_MODBUS_Frame(FC03, " 00 03", " 00 01");                      //Build a FC03 Modbus frame to read back the value.
+                                move_commandMB = Build_MODBUS_Frame(FC03, AO_setLimiterHysteresis, One);                      //Build a FC03 Modbus frame to read back the value.
 
 
                                 serialPort1.Write(move_commandMB, 0, 8);
 
-                                if (OW_flag == 1)
+                                if (OW_flag == onewire_flag.flag_1_wire)
                                 {
 
                                     while (serialPort1.ReadByte() != move_commandMB[7]) ;		//Skip the echo for the OW version, as the write with RTS toggling mucks with the read buffer.
@@ -928,7 +928,7 @@ namespace ValteRo
                 {
 
                     //Pad a single-digit ID to two digits.
-                    if (OW_flag == 0)
+                    if (OW_flag == onewire_flag.flag_2_wire)
                     {
                         if (deviceID.Length == 1)
                         {
@@ -974,7 +974,7 @@ namespace ValteRo
                             DataDecimal = " " + DataDecimal1 + DataDecimal2;
 
 
-                            move_commandMB = Build_MODBUS_Frame(FC06, " 00 01", DataDecimal);                   //Build a FC06 Modbus frame.
+                            move_commandMB = Build_MODBUS_Frame(FC06, AO_setHysteresis, DataDecimal);                   //Build a FC06 Modbus frame.
                             try
                             {
 
@@ -983,7 +983,7 @@ namespace ValteRo
                                 serialPort1.Write(move_commandMB, 0, 8);
 
 
-                                if (OW_flag == 1)
+                                if (OW_flag == onewire_flag.flag_1_wire)
                                 {
                                     while (serialPort1.ReadByte() != move_commandMB[7]) ;		//Skip the echo for the OW version, as the write with RTS toggling mucks with the read buffer.
 
@@ -1000,12 +1000,12 @@ namespace ValteRo
 
                                 Thread.Sleep(70);                                   //Wait and compare both registers.
 
-                                move_commandMB = Build_MODBUS_Frame(FC03, " 00 01", " 00 01");                      //Build a FC03 Modbus frame to read back the value.
+                                move_commandMB = Build_MODBUS_Frame(FC03, AO_setHysteresis, One);                      //Build a FC03 Modbus frame to read back the value.
 
 
                                 serialPort1.Write(move_commandMB, 0, 8);
 
-                                if (OW_flag == 1)
+                                if (OW_flag == onewire_flag.flag_1_wire)
                                 {
 
                                     while (serialPort1.ReadByte() != move_commandMB[7]) ;		//Skip the echo for the OW version, as the write with RTS toggling mucks with the read buffer.
@@ -1118,7 +1118,7 @@ namespace ValteRo
                 {
 
                     //Pad a single-digit ID to two digits.
-                    if (OW_flag == 0)
+                    if (OW_flag == onewire_flag.flag_2_wire)
                     {
                         if (deviceID.Length == 1)
                         {
@@ -1162,7 +1162,7 @@ namespace ValteRo
                             DataDecimal2 = " " + DataDecimal2;
                             DataDecimal = " " + DataDecimal1 + DataDecimal2;
 
-                            move_commandMB = Build_MODBUS_Frame(FC06, " 00 05", DataDecimal);                   //Build a FC06 Modbus frame.
+                            move_commandMB = Build_MODBUS_Frame(FC06, AO_setHiWarningIntTemp, DataDecimal);                   //Build a FC06 Modbus frame.
                             try
                             {
 
@@ -1171,7 +1171,7 @@ namespace ValteRo
                                 serialPort1.Write(move_commandMB, 0, 8);
 
 
-                                if (OW_flag == 1)
+                                if (OW_flag == onewire_flag.flag_1_wire)
                                 {
                                     while (serialPort1.ReadByte() != move_commandMB[7]) ;		//Skip the echo for the OW version, as the write with RTS toggling mucks with the read buffer.
 
@@ -1188,12 +1188,12 @@ namespace ValteRo
 
                                 Thread.Sleep(70);                                   //Wait and compare both registers.
 
-                                move_commandMB = Build_MODBUS_Frame(FC03, " 00 05", " 00 01");                      //Build a FC03 Modbus frame to read back the value.
+                                move_commandMB = Build_MODBUS_Frame(FC03, AO_setHiWarningIntTemp, One);                      //Build a FC03 Modbus frame to read back the value.
 
 
                                 serialPort1.Write(move_commandMB, 0, 8);
 
-                                if (OW_flag == 1)
+                                if (OW_flag == onewire_flag.flag_1_wire)
                                 {
 
                                     while (serialPort1.ReadByte() != move_commandMB[7]) ;		//Skip the echo for the OW version, as the write with RTS toggling mucks with the read buffer.
@@ -1307,7 +1307,7 @@ namespace ValteRo
                 {
 
                     //Pad a single-digit ID to two digits.
-                    if (OW_flag == 0)
+                    if (OW_flag == onewire_flag.flag_2_wire)
                     {
                         if (deviceID.Length == 1)
                         {
@@ -1354,7 +1354,7 @@ namespace ValteRo
                             DataDecimal = " " + DataDecimal1 + DataDecimal2;
 
 
-                            move_commandMB = Build_MODBUS_Frame(FC06, " 00 06", DataDecimal);                   //Build a FC06 Modbus frame.
+                            move_commandMB = Build_MODBUS_Frame(FC06, AO_setLoWarningIntTemp, DataDecimal);                   //Build a FC06 Modbus frame.
                             try
                             {
 
@@ -1363,7 +1363,7 @@ namespace ValteRo
                                 serialPort1.Write(move_commandMB, 0, 8);
 
 
-                                if (OW_flag == 1)
+                                if (OW_flag == onewire_flag.flag_1_wire)
                                 {
                                     while (serialPort1.ReadByte() != move_commandMB[7]) ;		//Skip the echo for the OW version, as the write with RTS toggling mucks with the read buffer.
 
@@ -1380,12 +1380,12 @@ namespace ValteRo
 
                                 Thread.Sleep(70);                                   //Wait and compare both registers.
 
-                                move_commandMB = Build_MODBUS_Frame(FC03, " 00 06", " 00 01");                      //Build a FC03 Modbus frame to read back the value.
+                                move_commandMB = Build_MODBUS_Frame(FC03, AO_setLoWarningIntTemp, One);                      //Build a FC03 Modbus frame to read back the value.
 
 
                                 serialPort1.Write(move_commandMB, 0, 8);
 
-                                if (OW_flag == 1)
+                                if (OW_flag == onewire_flag.flag_1_wire)
                                 {
 
                                     while (serialPort1.ReadByte() != move_commandMB[7]) ;		//Skip the echo for the OW version, as the write with RTS toggling mucks with the read buffer.

@@ -24,7 +24,7 @@ namespace ValteRo {
                 } else {
                     // When OW_flag is 0, a one-character deviceID is padded to two, so "5" becomes
                     // "05".
-                    if (OW_flag == 0u && deviceID.Length == 1) {
+                    if (OW_flag == onewire_flag.flag_2_wire && deviceID.Length == 1) {
                         deviceID = "0" + deviceID;
                     }
 
@@ -62,7 +62,7 @@ namespace ValteRo {
                             HighWarPro2 = " " + HighWarPro2;
                             Value = " " + HighWarPro1 + HighWarPro2;
                             // Function 06 writes a single register at address 00 07.
-                            message = Build_MODBUS_Frame(FC06, " 00 07", Value);
+                            message = Build_MODBUS_Frame(FC06, AO_setHiWarningProcessTemp, Value);
 
                             try {
                                 BeginInvoke((MethodInvoker)delegate {
@@ -78,7 +78,7 @@ namespace ValteRo {
                                 serialPort1.ReadTimeout = 3000;
                                 serialPort1.Write(message, 0, 8);
 
-                                if (OW_flag == 1u) {
+                                if (OW_flag == onewire_flag.flag_1_wire) {
                                     // Received bytes are dropped up to and including the first one
                                     // equal to the sent frame's last byte. The next eight bytes
                                     // are then taken as the reply. If that byte never comes, the
@@ -97,10 +97,10 @@ namespace ValteRo {
 
                                 // Function 03 reads one register at the same address to verify the
                                 // write.
-                                message = Build_MODBUS_Frame(FC03, " 00 07", " 00 01");
+                                message = Build_MODBUS_Frame(FC03, AO_setHiWarningProcessTemp, One);
                                 serialPort1.Write(message, 0, 8);
 
-                                if (OW_flag == 1u) {
+                                if (OW_flag == onewire_flag.flag_1_wire) {
                                     while ((ushort)serialPort1.ReadByte() != message[7]) {
                                     }
                                 }
@@ -160,7 +160,7 @@ namespace ValteRo {
                 if (string.IsNullOrEmpty(textBox1.Text) && textBox1.Enabled) {
                     MessageBox.Show(Msg01);
                 } else {
-                    if (OW_flag == 0u && deviceID.Length == 1) {
+                    if (OW_flag == onewire_flag.flag_2_wire && deviceID.Length == 1) {
                         deviceID = "0" + deviceID;
                     }
 
@@ -190,7 +190,7 @@ namespace ValteRo {
                             string LowWarPro2 = hexValue.Substring(2);
                             LowWarPro2 = " " + LowWarPro2;
                             Value = " " + LowWarPro1 + LowWarPro2;
-                            message = Build_MODBUS_Frame(FC06, " 00 08", Value);
+                            message = Build_MODBUS_Frame(FC06, AO_setLoWarningProcessTemp, Value);
 
                             try {
                                 BeginInvoke((MethodInvoker)delegate {
@@ -202,7 +202,7 @@ namespace ValteRo {
                                 serialPort1.ReadTimeout = 3000;
                                 serialPort1.Write(message, 0, 8);
 
-                                if (OW_flag == 1u) {
+                                if (OW_flag == onewire_flag.flag_1_wire) {
                                     while ((ushort)serialPort1.ReadByte() != message[7]) {
                                     }
                                 }
@@ -215,10 +215,10 @@ namespace ValteRo {
                                 serialPort1.DiscardInBuffer();
                                 Thread.Sleep(100);
 
-                                message = Build_MODBUS_Frame(FC03, " 00 08", " 00 01");
+                                message = Build_MODBUS_Frame(FC03, AO_setLoWarningProcessTemp, One);
                                 serialPort1.Write(message, 0, 8);
 
-                                if (OW_flag == 1u) {
+                                if (OW_flag == onewire_flag.flag_1_wire) {
                                     while ((ushort)serialPort1.ReadByte() != message[7]) {
                                     }
                                 }

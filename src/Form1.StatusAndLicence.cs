@@ -53,12 +53,12 @@ namespace ValteRo
                 // space-prefixed hex byte strings. The frame is then written as exactly 8 bytes,
                 // so Build_MODBUS_Frame has to return an array of at least that length, or Write
                 // throws.
-                Modbus_Frame_Bytes = Build_MODBUS_Frame(FC02, " 00 00", " 00 0F");
+                Modbus_Frame_Bytes = Build_MODBUS_Frame(FC02, Zero, Fifteen);
 
                 // Send
                 this.serialPort1.Write(Modbus_Frame_Bytes, 0, 8);
 
-                if (OW_flag == 1)
+                if (OW_flag == onewire_flag.flag_1_wire)
                 {
                     while ((UInt16)serialPort1.ReadByte() != Modbus_Frame_Bytes[7]) ;
                 }
@@ -267,7 +267,7 @@ namespace ValteRo
                 // difference fault, and 31 the summary. A difference fault on its own is a warning
                 // in DarkOrange. Any case with a limit or cable fault is an error in Red and also
                 // sets bunifuCustomLabel3 to "--?--".
-                if(OW_flag == 0)
+                if(OW_flag == onewire_flag.flag_2_wire)
                 {
                     if (SELimit == 0 && SECableResToHi == 0 && SEDiff == 0)
                     {
@@ -517,7 +517,7 @@ namespace ValteRo
                     }
                     
                 }
-                else if (OW_flag == 1)
+                else if (OW_flag == onewire_flag.flag_1_wire)
                 {
                     bunifuCustomLabel31.ForeColor = System.Drawing.Color.Red;
                     bunifuCustomLabel30.Visible = false;

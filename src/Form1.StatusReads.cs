@@ -20,7 +20,7 @@ namespace ValteRo
             byte[] func = new byte[8];
             bool Return = false;
             /***** Reading AI ActualTempeture  *****/
-            if (OW_flag == 1)
+            if (OW_flag == onewire_flag.flag_1_wire)
             {
                 bunifuCustomLabel3.ForeColor = Color.Red;
                 bunifuCustomLabel3.Text = "--?--";
@@ -40,11 +40,11 @@ namespace ValteRo
                 {
                     // A single-character deviceID is padded to two characters, e.g. "5" becomes
                     // "05".
-                    if ((OW_flag == 0) && (deviceID.Length == 1))
+                    if ((OW_flag == onewire_flag.flag_2_wire) && (deviceID.Length == 1))
                     {
                         deviceID = '0' + deviceID;
                     }
-                    sndBuff = Build_MODBUS_Frame(FC04, AI_actTemp, " 00 01");
+                    sndBuff = Build_MODBUS_Frame(FC04, AI_actTemp, One);
                     try
                     {
                         // Stale bytes in either buffer would shift the fixed byte positions read
@@ -97,7 +97,7 @@ namespace ValteRo
                         // read, so the next reply is again read from index 0.
                         serialPort1.DiscardOutBuffer();
                         serialPort1.DiscardInBuffer();
-                        sndBuff = Build_MODBUS_Frame(FC03, " 00 05", " 00 01");
+                        sndBuff = Build_MODBUS_Frame(FC03, AO_setHiWarningIntTemp, One);
                         serialPort1.Write(sndBuff, 0, 8);
                         for (index = 0; index < 7; ++index)
                         {
@@ -132,7 +132,7 @@ namespace ValteRo
                         if (Actual_Temp < setHiWarningIntTemp)
                         {
                             /**** Green ****/
-                            if ((FnotC == 2) && (SECableResToHi == 0) && (SEDiff == 0) && (SELimit == 0))
+                            if ((FnotC == UnitFahrenheitNotCelsius) && (SECableResToHi == 0) && (SEDiff == 0) && (SELimit == 0))
                             {
                                 bunifuCustomLabel3.ForeColor = Color.Green;
                                 bunifuCustomLabel3.Text = Actual_Temp.ToString("D") + "°F";
@@ -149,7 +149,7 @@ namespace ValteRo
                                 bunifuCustomLabel3.ForeColor = Color.DarkOrange;
                                 bunifuCustomLabel3.Text = Actual_Temp.ToString("D") + "°C";
                             }
-                            else if ((SECableResToHi == 0) && (SEDiff == 1) && (SELimit == 0) && (FnotC == 2))
+                            else if ((SECableResToHi == 0) && (SEDiff == 1) && (SELimit == 0) && (FnotC == UnitFahrenheitNotCelsius))
                             {
                                 bunifuCustomLabel3.ForeColor = Color.DarkOrange;
                                 bunifuCustomLabel3.Text = Actual_Temp.ToString("D") + "°F";
@@ -165,7 +165,7 @@ namespace ValteRo
                         else if (Actual_Temp > setHiWarningIntTemp)
                         {
                             /**** Yellow ****/
-                            if ((FnotC == 2) && (SECableResToHi == 0) && (SEDiff == 0) && (SELimit == 0))
+                            if ((FnotC == UnitFahrenheitNotCelsius) && (SECableResToHi == 0) && (SEDiff == 0) && (SELimit == 0))
                             {
                                 bunifuCustomLabel3.ForeColor = Color.Gold;
                                 bunifuCustomLabel3.Text = Actual_Temp.ToString("D") + "°F";
@@ -216,13 +216,13 @@ namespace ValteRo
                 serialPort1.DiscardInBuffer();
 
                 serialPort1.ReadTimeout = 3000;
-                func = Build_MODBUS_Frame(FC03, " 00 00", Eighteen);
+                func = Build_MODBUS_Frame(FC03, Zero, Eighteen);
                 serialPort1.Write(func, 0, 8);
 
                 // When OW_flag is 1, incoming bytes are dropped up to and including the first one
                 // equal to the last byte of the sent frame, and the reply is read from the next
                 // byte. If no such byte arrives, ReadByte times out and the catch disconnects.
-                if (OW_flag == 1)
+                if (OW_flag == onewire_flag.flag_1_wire)
                 {
                     while (serialPort1.ReadByte() != func[7]);
                 }
@@ -277,19 +277,19 @@ namespace ValteRo
                 string sensorErrorDiffCounter = Parse_Recieved_Bytes(14, 13, ComDevice_Rx);
                 string unitOverTemperatureCounter = Parse_Recieved_Bytes(15, 14, ComDevice_Rx);
                 string discreteOutputCoil = Parse_Recieved_Bytes(16, 15, ComDevice_Rx);
-                string commentRegister = Parse_Recieved_Bytes(17, 16, ComDevice_Rx);
+                string commandRegister = Parse_Recieved_Bytes(17, 16, ComDevice_Rx);
                 string passwordRegister = Parse_Recieved_Bytes(18, 17, ComDevice_Rx);
 
 
 
 
-                if (FnotC == 2)
+                if (FnotC == UnitFahrenheitNotCelsius)
                 {
                     bunifuCustomLabel1.Text = maxProcessTemp + "°F";
                     bunifuCustomLabel2.Text = minProcessTemp + "°F";
 
                     // When LnC is 4, these two labels show registers 3 and 2 instead of 1 and 0.
-                    if (LnC == 4)
+                    if (LnC == LIMITER)
                     {
                         bunifuCustomLabel22.Text = setLimiterHysteresis + "°F";
                         bunifuCustomLabel23.Text = setLimiterTemp + "°F";
@@ -311,7 +311,7 @@ namespace ValteRo
                     bunifuCustomLabel1.Text = maxProcessTemp + "°C";
                     bunifuCustomLabel2.Text = minProcessTemp + "°C";
 
-                    if (LnC == 4)
+                    if (LnC == LIMITER)
                     {
                         bunifuCustomLabel22.Text = setLimiterHysteresis + "°C";
                         bunifuCustomLabel23.Text = setLimiterTemp + "°C";
@@ -358,12 +358,12 @@ namespace ValteRo
                 serialPort1.DiscardInBuffer();
 
                 serialPort1.ReadTimeout = 3000;
-                func = Build_MODBUS_Frame(FC02, " 00 00", " 00 0F");
+                func = Build_MODBUS_Frame(FC02, Zero, Fifteen);
 
                 serialPort1.Write(func, 0, 8);
 
                 // Same skip as in device_status_holdingReg before the reply is read.
-                if (OW_flag == 1)
+                if (OW_flag == onewire_flag.flag_1_wire)
                 {
                     while (serialPort1.ReadByte() != func[7]);
                 }
@@ -500,11 +500,11 @@ namespace ValteRo
                 serialPort1.DiscardOutBuffer();
                 serialPort1.DiscardInBuffer();
                 serialPort1.ReadTimeout = 7000;
-                func = Build_MODBUS_Frame(FC03, " 00 05", " 00 01");
+                func = Build_MODBUS_Frame(FC03, AO_setHiWarningIntTemp, One);
 
                 serialPort1.Write(func, 0, 8);
 
-                if (OW_flag == 1)
+                if (OW_flag == onewire_flag.flag_1_wire)
                 {
                     while (serialPort1.ReadByte() != func[7]) ;
                 }
@@ -545,10 +545,10 @@ namespace ValteRo
                 serialPort1.DiscardInBuffer();
                 Thread.Sleep(40);
 
-                func = Build_MODBUS_Frame(FC04, " 00 00", Thirty_Three);
+                func = Build_MODBUS_Frame(FC04, Zero, Thirty_Three);
                 serialPort1.Write(func, 0, 8);
                 // Same skip as for the first request.
-                if (OW_flag == 1)
+                if (OW_flag == onewire_flag.flag_1_wire)
                 {
                     while (serialPort1.ReadByte() != func[7]) ;
                 }
@@ -611,7 +611,7 @@ namespace ValteRo
                 bunifuCustomLabel34.Text = absWDTresetCounter;
 
                 /******** Temp. unit as F ********/
-                if (FnotC == 2)
+                if (FnotC == UnitFahrenheitNotCelsius)
                 {
                     bunifuCustomLabel9.Text = intTemp + "°F";
                     bunifuCustomLabel17.Text = absMinProcessTemp + "°F";
@@ -635,7 +635,7 @@ namespace ValteRo
                 {
                     bunifuCustomLabel9.ForeColor = Color.Gold;
                 }
-                else if (UOT == 0x4000)
+                else if (UOT == UnitOverTemperature)
                 {
                     bunifuCustomLabel9.ForeColor = Color.Red;
                 }

@@ -34,7 +34,7 @@ namespace ValteRo
             byte[] message = new byte[8];
 
             // Writes Store_Default_Param to register 0x0010 with FC06.
-            message = Build_MODBUS_Frame(FC06, " 00 10", Store_Default_Param);
+            message = Build_MODBUS_Frame(FC06, AO_CommandRegister, Store_Default_Param);
 
             // Cleared so that a count left by an earlier operation does not report this write as
             // failed.
@@ -110,7 +110,7 @@ namespace ValteRo
                         Conne_btn.Enabled = true;
                         // OW_flag = 1 makes the write methods drop received bytes up to the last
                         // byte of each sent frame before reading a reply.
-                        OW_flag = 1;
+                        OW_flag = onewire_flag.flag_1_wire;
                     }
                 }
                 else if (comboBox1.Text.Contains("Brivenor RS485-Interface"))
@@ -135,7 +135,7 @@ namespace ValteRo
                     {
                         // OW_flag = 0 makes the write methods pad a one-character deviceID to two
                         // characters before building a frame.
-                        OW_flag = 0;
+                        OW_flag = onewire_flag.flag_2_wire;
                     }
 
                 }
@@ -656,7 +656,7 @@ namespace ValteRo
                     MessageBox.Show(Msg01);
                     return;
                 }
-                if ((this.OW_flag == 0) && (deviceID.Length == 1))
+                if ((this.OW_flag == onewire_flag.flag_2_wire) && (deviceID.Length == 1))
                 {
                     deviceID = "0" + deviceID;
                 }
@@ -702,13 +702,13 @@ namespace ValteRo
 
 
                     // LnC 4 selects register 0x0002 instead of 0x0000.
-                    if (LnC == 4)
+                    if (LnC == LIMITER)
                     {
-                        message = Build_MODBUS_Frame(FC06, " 00 02", Value);
+                        message = Build_MODBUS_Frame(FC06, AO_setLimiterTemp, Value);
                     }
                     else
                     {
-                        message = Build_MODBUS_Frame(FC06, " 00 00", Value);
+                        message = Build_MODBUS_Frame(FC06, AO_setTemp, Value);
                     }
 
                     try
@@ -726,7 +726,7 @@ namespace ValteRo
                         // In one-wire mode, incoming bytes are dropped until one equals the
                         // frame's last byte. Otherwise the loop ends only through the 3000 ms
                         // ReadTimeout, which lands in the catch.
-                        if (this.OW_flag == 1)
+                        if (this.OW_flag == onewire_flag.flag_1_wire)
                         {
                             while ((ushort)serialPort1.ReadByte() != message[7]) ;
                         }
@@ -743,9 +743,9 @@ namespace ValteRo
                         Thread.Sleep(70);
 
                         // The read-back requests the one register that was written.
-                        message = Build_MODBUS_Frame(FC03, LnC == 4 ? " 00 02" : " 00 00", " 00 01");
+                        message = Build_MODBUS_Frame(FC03, LnC == LIMITER ? AO_setLimiterTemp : AO_setTemp, One);
                         this.serialPort1.Write(message, 0, 8);
-                        if (this.OW_flag == 1)
+                        if (this.OW_flag == onewire_flag.flag_1_wire)
                         {
                             while ((ushort)serialPort1.ReadByte() != message[7]) ;
                         }
@@ -807,7 +807,7 @@ namespace ValteRo
                     MessageBox.Show(Msg01);
                     return;
                 }
-                if ((this.OW_flag == 0) && (deviceID.Length == 1))
+                if ((this.OW_flag == onewire_flag.flag_2_wire) && (deviceID.Length == 1))
                 {
                     deviceID = "0" + deviceID;
                 }
@@ -844,13 +844,13 @@ namespace ValteRo
                     Hysteresis2 = " " + Hysteresis2;
                     Value = " " + Hysteresis1 + Hysteresis2;
 
-                    if (LnC == 4)
+                    if (LnC == LIMITER)
                     {
-                        message = Build_MODBUS_Frame(FC06, " 00 03", Value);
+                        message = Build_MODBUS_Frame(FC06, AO_setLimiterHysteresis, Value);
                     }
                     else
                     {
-                        message = Build_MODBUS_Frame(FC06, " 00 01", Value);
+                        message = Build_MODBUS_Frame(FC06, AO_setHysteresis, Value);
                     }
                     try
                     {
@@ -862,7 +862,7 @@ namespace ValteRo
                         this.serialPort1.DiscardInBuffer();
                         this.serialPort1.ReadTimeout = 3000;
                         this.serialPort1.Write(message, 0, (8));
-                        if (this.OW_flag == 1)
+                        if (this.OW_flag == onewire_flag.flag_1_wire)
                         {
                             while ((ushort)serialPort1.ReadByte() != message[7]) ;
                         }
@@ -875,9 +875,9 @@ namespace ValteRo
                         this.serialPort1.DiscardInBuffer();
                         Thread.Sleep(100);
 
-                        message = Build_MODBUS_Frame(FC03, LnC == 4 ? " 00 03" : " 00 01", " 00 01");
+                        message = Build_MODBUS_Frame(FC03, LnC == LIMITER ? AO_setLimiterHysteresis : AO_setHysteresis, One);
                         this.serialPort1.Write(message, 0, 8);
-                        if (this.OW_flag == 1)
+                        if (this.OW_flag == onewire_flag.flag_1_wire)
                         {
                             while ((ushort)serialPort1.ReadByte() != message[7]) ;
                         }
@@ -930,7 +930,7 @@ namespace ValteRo
                     MessageBox.Show(Msg01);
                     return;
                 }
-                if ((this.OW_flag == 0) && (deviceID.Length == 1))
+                if ((this.OW_flag == onewire_flag.flag_2_wire) && (deviceID.Length == 1))
                 {
                     deviceID = "0" + deviceID;
                 }
@@ -965,7 +965,7 @@ namespace ValteRo
                     RTD2 = " " + RTD2;
                     Value = " " + RTD1 + RTD2;
 
-                    message = Build_MODBUS_Frame(FC06, " 00 05", Value);
+                    message = Build_MODBUS_Frame(FC06, AO_setHiWarningIntTemp, Value);
                     try
                     {
                         this.BeginInvoke(new MethodInvoker(delegate
@@ -977,7 +977,7 @@ namespace ValteRo
                         this.serialPort1.DiscardInBuffer();
                         this.serialPort1.ReadTimeout = 3000;
                         this.serialPort1.Write(message, 0, (8));
-                        if (this.OW_flag == 1)
+                        if (this.OW_flag == onewire_flag.flag_1_wire)
                         {
                             while ((ushort)serialPort1.ReadByte() != message[7]) ;
                         }
@@ -990,9 +990,9 @@ namespace ValteRo
                         this.serialPort1.DiscardInBuffer();
 
                         Thread.Sleep(100);
-                        message = Build_MODBUS_Frame(FC03, " 00 05", " 00 01");
+                        message = Build_MODBUS_Frame(FC03, AO_setHiWarningIntTemp, One);
                         this.serialPort1.Write(message, 0, 8);
-                        if (this.OW_flag == 1)
+                        if (this.OW_flag == onewire_flag.flag_1_wire)
                         {
                             while ((ushort)serialPort1.ReadByte() != message[7]) ;
                         }
@@ -1042,7 +1042,7 @@ namespace ValteRo
                     MessageBox.Show(Msg01);
                     return;
                 }
-                if ((this.OW_flag == 0) && (deviceID.Length == 1))
+                if ((this.OW_flag == onewire_flag.flag_2_wire) && (deviceID.Length == 1))
                 {
                     deviceID = "0" + deviceID;
                 }
@@ -1079,7 +1079,7 @@ namespace ValteRo
                     lowWar2 = " " + lowWar2;
                     Value = " " + lowWar1 + lowWar2;
 
-                    message = Build_MODBUS_Frame(FC06, " 00 06", Value);
+                    message = Build_MODBUS_Frame(FC06, AO_setLoWarningIntTemp, Value);
                     try
                     {
                         this.BeginInvoke(new MethodInvoker(delegate
@@ -1090,7 +1090,7 @@ namespace ValteRo
                         this.serialPort1.DiscardInBuffer();
                         this.serialPort1.ReadTimeout = 3000;
                         this.serialPort1.Write(message, 0, (8));
-                        if (this.OW_flag == 1)
+                        if (this.OW_flag == onewire_flag.flag_1_wire)
                         {
                             while ((ushort)serialPort1.ReadByte() != message[7]) ;
                         }
@@ -1103,9 +1103,9 @@ namespace ValteRo
                         this.serialPort1.DiscardInBuffer();
 
                         Thread.Sleep(100);
-                        message = Build_MODBUS_Frame(FC03, " 00 06", " 00 01");
+                        message = Build_MODBUS_Frame(FC03, AO_setLoWarningIntTemp, One);
                         this.serialPort1.Write(message, 0, 8);
-                        if (this.OW_flag == 1)
+                        if (this.OW_flag == onewire_flag.flag_1_wire)
                         {
                             while ((ushort)serialPort1.ReadByte() != message[7]) ;
                         }

@@ -60,7 +60,7 @@ namespace ValteRo
 
 		private ushort Err_04 = 32768;
 
-		private uint OW_flag = 1u;
+		private uint OW_flag = onewire_flag.flag_1_wire;
 
 		private string[] CP_Name = new string[10];
 
@@ -216,7 +216,7 @@ namespace ValteRo
 
 		private const string AO_DiscreteOutputCoil = " 00 0F";
 
-		private const string AO_CommentRegister = " 00 10";
+		private const string AO_CommandRegister = " 00 10";
 
 		private const string AO_PasswordRegister = " 00 11";
 
@@ -252,7 +252,7 @@ namespace ValteRo
 
 		private const short AO16_DiscreteOutputCoil = 15;
 
-		private const short AO16_CommentRegister = 16;
+		private const short AO16_CommandRegister = 16;
 
 		private const short AO16_PasswordRegister = 17;
 
