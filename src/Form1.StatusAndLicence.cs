@@ -73,7 +73,7 @@ namespace ValteRo
                 }
 
                 #region Comm
-                if (((((UInt16)ModRTU_CRC(Modbus_Byte_Cache, 6)) >> 8) != ReceiveByteData[6]) || Modbus_Frame_Bytes[0] != ReceiveByteData[0])
+                if (((ModRTU_CRC(Modbus_Byte_Cache, 6) >> 8) != ReceiveByteData[6]) || Modbus_Frame_Bytes[0] != ReceiveByteData[0])
                 {
                     tabPage1.Show();
                     this.Disconnect();
@@ -84,7 +84,7 @@ namespace ValteRo
                 // Byte 3 becomes the low half and byte 4 the high half of Status. Example: byte 3
                 // = 0x05 and byte 4 = 0x40 give Status = 0x4005, with bits 0, 2 and 14 set. Every
                 // mask below is tested against this one word.
-                UInt16 Status = (UInt16)(((UInt16)ReceiveByteData[4] << 8) | ReceiveByteData[3]);
+                UInt16 Status = (UInt16)((ReceiveByteData[4] << 8) | ReceiveByteData[3]);
 
 
                 #region Switch
