@@ -56,7 +56,7 @@ namespace ValteRo
                         if (arrayByte[m, j] == null)
                             arrayByte[m, j] = " ";
 
-                        hex_value = StringToByteArrayFastest(arrayByte[m, j]);
+                        hex_value = StringToByteFastest(arrayByte[m, j]);
 
                         final_hex[m, j] = hex_value;
 
@@ -78,7 +78,7 @@ namespace ValteRo
         /// 'F' is 70 - 55 = 15, and 3 * 16 + 15 = 63 (0x3F). The input may hold several pairs
         /// separated by single spaces (step of 3); only the last pair's value is returned.
         /// </summary>
-        public static byte StringToByteArrayFastest(string hex)
+        public static byte StringToByteFastest(string hex)
         {
             byte digit = 0;
             char[] ch = new char[50];
