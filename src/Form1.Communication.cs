@@ -699,12 +699,12 @@ namespace ValteRo
             }
             // Exchanges the two bytes, so the high byte of the result is the CRC low byte. That
             // byte is sent first, as Modbus RTU requires.
-            return swapNibbles(crc);
+            return swapBytes(crc);
         }
         /// <summary>
-        /// Swaps whole bytes, not 4-bit halves. Example: 0x1234 becomes 0x3412.
+        /// Swaps the two bytes. Example: 0x1234 becomes 0x3412.
         /// </summary>
-        static ushort swapNibbles(ushort x)
+        static ushort swapBytes(ushort x)
         {
             return (ushort)(
             ((x & 0x00FF) << 8) | ((x & 0xFF00) >> 8)
