@@ -71,25 +71,25 @@ namespace ValteRo
                             return false;
                         }
 
-                        string firstNibble = rcvBufHex[3].ToString("X");
-                        if (firstNibble.Length == 1)
+                        string highByte = rcvBufHex[3].ToString("X");
+                        if (highByte.Length == 1)
                         {
                             // The zero padding keeps each byte at two digits. Without it 0x01,0x0A
                             // would give "1A" = 26 instead of "010A" = 266.
-                            firstNibble = "0" + firstNibble;
+                            highByte = "0" + highByte;
                         }
 
-                        string secondNibble = rcvBufHex[4].ToString("X");
-                        if (secondNibble.Length == 1)
+                        string lowByte = rcvBufHex[4].ToString("X");
+                        if (lowByte.Length == 1)
                         {
-                            secondNibble = "0" + secondNibble;
+                            lowByte = "0" + lowByte;
                         }
 
                         // Each byte becomes two hex digits, and the four digits are parsed as a
                         // signed 16-bit value. The high byte comes first and values above 0x7FFF
                         // come out negative: 0x00,0x1A gives "001A" = 26, and 0xFF,0xF6 gives
                         // "FFF6" = -10.
-                        Int16 Actual_Temp = Int16.Parse(firstNibble + secondNibble, System.Globalization.NumberStyles.HexNumber);
+                        Int16 Actual_Temp = Int16.Parse(highByte + lowByte, System.Globalization.NumberStyles.HexNumber);
                 /*********************************************************/
 
                         System.Threading.Thread.Sleep(100);
@@ -110,19 +110,19 @@ namespace ValteRo
                             return false;
                         }
 
-                        string firstNibble_1 = rcvBufDec[3].ToString("X");
-                        if (firstNibble_1.Length == 1)
+                        string highByte_1 = rcvBufDec[3].ToString("X");
+                        if (highByte_1.Length == 1)
                         {
-                            firstNibble_1 = "0" + firstNibble_1;
+                            highByte_1 = "0" + highByte_1;
                         }
 
-                        string secondNibble_1 = rcvBufDec[4].ToString("X");
-                        if (secondNibble_1.Length == 1)
+                        string lowByte_1 = rcvBufDec[4].ToString("X");
+                        if (lowByte_1.Length == 1)
                         {
-                            secondNibble_1 = "0" + secondNibble_1;
+                            lowByte_1 = "0" + lowByte_1;
                         }
 
-                        Int16 setHiWarningIntTemp = Int16.Parse(firstNibble_1 + secondNibble_1, System.Globalization.NumberStyles.HexNumber);
+                        Int16 setHiWarningIntTemp = Int16.Parse(highByte_1 + lowByte_1, System.Globalization.NumberStyles.HexNumber);
 
                         // Compares the actual temperature with holding register 5. Below it the
                         // label is green, or dark orange when SEDiff is 1; above it the label is
@@ -453,21 +453,21 @@ namespace ValteRo
 
             for (int j1 = 0; j1 < HLD_Reg.Length; ++j1)
             {
-                string firstNibble = HLD_Reg[j1].ToString("X");
-                if (firstNibble.Length == 1)
+                string highByte = HLD_Reg[j1].ToString("X");
+                if (highByte.Length == 1)
                 {
-                    firstNibble = "0" + firstNibble;
+                    highByte = "0" + highByte;
                 }
 
                 j1++;
 
-                string secondNibble = HLD_Reg[j1].ToString("X");
-                if (secondNibble.Length == 1)
+                string lowByte = HLD_Reg[j1].ToString("X");
+                if (lowByte.Length == 1)
                 {
-                    secondNibble = "0" + secondNibble;
+                    lowByte = "0" + lowByte;
                 }
 
-                sum = Int16.Parse(firstNibble + secondNibble, System.Globalization.NumberStyles.HexNumber);
+                sum = Int16.Parse(highByte + lowByte, System.Globalization.NumberStyles.HexNumber);
 
                 Data = sum.ToString();// conversion from hex to dec 
                 Data = Data.Replace(',', ' ');
@@ -526,19 +526,19 @@ namespace ValteRo
                     return false;
                 }
 
-                string firstNibble = rcvBufDec[3].ToString("X");
-                if (firstNibble.Length == 1)
+                string highByte = rcvBufDec[3].ToString("X");
+                if (highByte.Length == 1)
                 {
-                    firstNibble = "0" + firstNibble;
+                    highByte = "0" + highByte;
                 }
 
-                string secondNibble = rcvBufDec[4].ToString("X");
-                if (secondNibble.Length == 1)
+                string lowByte = rcvBufDec[4].ToString("X");
+                if (lowByte.Length == 1)
                 {
-                    secondNibble = "0" + secondNibble;
+                    lowByte = "0" + lowByte;
                 }
 
-                Int16 setHiWarningIntTemp = Int16.Parse(firstNibble + secondNibble, System.Globalization.NumberStyles.HexNumber);
+                Int16 setHiWarningIntTemp = Int16.Parse(highByte + lowByte, System.Globalization.NumberStyles.HexNumber);
 
                 /***** Air HLD Reg *****/
                 serialPort1.DiscardOutBuffer();
