@@ -13,7 +13,7 @@ namespace ValteRo {
         /// </summary>
         private void S_High_Warning_Process_Temp() {
             if (serialPort1.IsOpen) {
-                string Value = "";
+                string Value;
                 byte[] message = new byte[8];
                 ushort[] response_buffer = new ushort[10];
                 ushort[] response_buffer_EE = new ushort[10];
@@ -151,7 +151,7 @@ namespace ValteRo {
         /// </summary>
         private void S_Low_Warning_Process_Temp() {
             if (serialPort1.IsOpen) {
-                string Value = "";
+                string Value;
                 byte[] message = new byte[8];
                 ushort[] response_buffer = new ushort[10];
                 ushort[] response_buffer_EE = new ushort[10];
