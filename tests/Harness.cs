@@ -93,6 +93,10 @@ namespace ValteRo.Tests
         /// </summary>
         private static Control StartUi()
         {
+            // Without a handler, Mono ends every message loop at an exception in a window's message handling,
+            // such as its drawing code's failure when a worker thread changes a control being drawn; the
+            // tests that follow would then wait on a thread that is gone. It is written out instead.
+            Application.ThreadException += (sender, e) => Console.WriteLine(e.Exception);
             Control control = null;
             Exception error = null;
             ManualResetEvent ready = new ManualResetEvent(false);
